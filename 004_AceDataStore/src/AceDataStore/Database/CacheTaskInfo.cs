@@ -1,0 +1,4 @@
+namespace Autodesk.Electrical.Database
+{
+    public delegate void CacheTaskComplete(ICatalogStore catalogStore);
+}

@@ -1,0 +1,8 @@
+namespace Autodesk.Electrical.Database
+{
+    public enum DbStoreMode
+    {
+        AccessMode,
+        SqlServerMode,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Autodesk.Electrical.Database
+{
+    public enum CompareOperator
+    {
+        Equal,
+        In,
+        NotIn,
+        EqualColumn,
+        NotEqualColumn
+    }
+}
