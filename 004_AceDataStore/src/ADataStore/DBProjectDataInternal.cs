@@ -228,7 +228,7 @@ namespace Autodesk.Electrical.Data
                     new Tuple<string, string, CompareOperator>(DBProjectDataConstants.DataModelColumnUpdateTime, null, CompareOperator.Equal)
                 };
                 string whereExpr = QueryBuilder.BuildQueryWhereExpression(DBProjectDataConstants.TableDataModel, filterSchemaWhere, WhereUnionOp.And);
-                string sq = QueryBuilder.BuildSelectQuery(DBProjectDataConstants.TableDataModel, new[] { DBProjectDataConstants.DataModelColumnVersion }, whereExpr);
+                string sq = QueryBuilder.BuildSelectQuery(DBProjectDataConstants.TableDataModel, DBProjectDataConstants.DataModelColumnVersion, whereExpr);
                 DataTable dt = null;
                 if(!mData.execQuery(sq, ref dt))
                     return false;

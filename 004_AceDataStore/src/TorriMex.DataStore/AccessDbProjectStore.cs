@@ -18,7 +18,7 @@ namespace Autodesk.Electrical.Database
         private bool mCacheMode = true;
         private string mCatalogDbPath = string.Empty;
 
-        internal AccessDbProjectStore(string dbFileName) : base(dbFileName) { }
+        internal AccessDbProjectStore(string dbFileName) : base(dbFileName, null, true) { }
 
         public ProjectStoreOpMode OpMode
         {
@@ -268,7 +268,7 @@ namespace Autodesk.Electrical.Database
                                 string wireLayerStr = dr["WLAY1"].ToString();
                                 if (!string.IsNullOrEmpty(wireLayerStr))
                                 {
-                                    conn.Attributes.Add("WLAY1", wireLayerStr);
+                                    conn.Attributes["WLAY1"] = wireLayerStr;
                                 }
 
                                 if (dwgIx1 > 0 && !string.IsNullOrEmpty(wireLayerStr))
@@ -1142,7 +1142,7 @@ namespace Autodesk.Electrical.Database
                     Collection<string> validPropList = new Collection<string>();
                     if (this.mDrawingPropertiesCache != null && this.mDrawingPropertiesCache.Contains(dwgIndex))
                     {
-                        OrderedDictionary cachedDwgProps = this.mDrawingPropertiesCache[dwgIndex] as OrderedDictionary;
+                        OrderedDictionary cachedDwgProps = this.mDrawingPropertiesCache[(object)dwgIndex] as OrderedDictionary;
                         if (cachedDwgProps != null)
                         {
                             foreach (string propertyName in propNames)
@@ -1184,7 +1184,7 @@ namespace Autodesk.Electrical.Database
 
                     if (this.mDrawingPropertiesCache.Contains(dwgIndex))
                     {
-                        OrderedDictionary cacheDwgProps = this.mDrawingPropertiesCache[dwgIndex] as OrderedDictionary;
+                        OrderedDictionary cacheDwgProps = this.mDrawingPropertiesCache[(object)dwgIndex] as OrderedDictionary;
                         if (cacheDwgProps != null)
                         {
                             IDictionaryEnumerator ie = dwgProps.GetEnumerator();
@@ -1607,6 +1607,9 @@ namespace Autodesk.Electrical.Database
                 colSelect.Add("TAGNAME");
                 colSelect.Add("INST");
                 colSelect.Add("LOC");
+                colSelect.Add("CAT");
+                colSelect.Add("MFG");
+                colSelect.Add("ASSYCODE");
 
                 bool bIncCatalogCategoryAtt;
                 PopulateColumnSelect(attributeNames, ref colSelect, null, out bIncCatalogCategoryAtt);

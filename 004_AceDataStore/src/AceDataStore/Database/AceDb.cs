@@ -17,7 +17,8 @@ namespace Autodesk.Electrical.Database
         PLC_MSG,
         PLC_MANUF_ALIAS,
         FP_FOO,
-        CAT_VERSION
+        CAT_VERSION,
+        CAT_LIST_BOX_DEF_2011
     }
 
     public enum AceDbType

@@ -72,7 +72,7 @@ namespace Autodesk.Electrical.Database
                     // If the dictionary is null or key is not found in dictionary, return null
                     if (_dictionary != null && _dictionary.Contains(dwgIndex))
                     {
-                        return _dictionary[dwgIndex] as string;
+                        return _dictionary[(object)dwgIndex] as string;
                     }
                     else
                     {
@@ -85,7 +85,7 @@ namespace Autodesk.Electrical.Database
                 {
                     if (_dictionary != null)
                     {
-                        _dictionary[dwgIndex] = value;
+                        _dictionary[(object)dwgIndex] = value;
                     }
                     // else ignore
                 }

@@ -19,7 +19,7 @@ namespace Autodesk.Electrical.Database
         {
             // get the category/table names from the catalog store if they exist
             mCatStoreTableNames = getTableNames(catalogDbFileName);
-            if (CatalogStoreFactory.Instance.DbMode == DbMode.FileDb && string.Compare(catalogDbFileName, altCatalogDbFileName, StringComparison.OrdinalIgnoreCase) != 0)
+            if (CatalogStoreFactory.Instance.DbMode == DbStoreMode.AccessMode && string.Compare(catalogDbFileName, altCatalogDbFileName, StringComparison.OrdinalIgnoreCase) != 0)
             {
                 mAltCatStoreTableNames = getTableNames(altCatalogDbFileName);
             }
@@ -185,7 +185,7 @@ namespace Autodesk.Electrical.Database
         {
             List<string> tableNames = null;
 
-            if (CatalogStoreFactory.Instance.DbMode == DbMode.FileDb)
+            if (CatalogStoreFactory.Instance.DbMode == DbStoreMode.AccessMode)
             {
                 if (string.IsNullOrEmpty(dbFileName) || !File.Exists(dbFileName))
                 {

@@ -25,7 +25,7 @@ namespace Autodesk.Electrical.Database
         /// <param name="type"></param>
         /// <param name="id"></param>
         /// <param name="comp"></param>
-        public ComponentOcc(OccType type, OccID id, Component comp)
+        public ComponentOcc(OccType type, OccID id, Component comp = null)
             : base(id, type, OccGenericType.Unknown)
         {
             m_Comp = comp;

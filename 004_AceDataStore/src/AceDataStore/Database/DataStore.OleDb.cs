@@ -2,7 +2,6 @@ using System.Data;
 using System.Data.Common;
 using System.Security;
 using Autodesk.Electrical.DataService;
-using Autodesk.Electrical.DataStore.Resources;
 using Microsoft.Data.SqlClient;
 using IsolationLevel = System.Data.IsolationLevel;
 

@@ -46,13 +46,13 @@ namespace Autodesk.Electrical.Database
                                 string t2_join_col,
                                 string t1_join_col_expression,
                                 string t2_join_col_expression,
-                                Collection<Tuple<string, string, CompareOperator>> t1_where_vals,
-                                Collection<Tuple<string, string, CompareOperator>> t2_where_vals);
+                                Collection<Tuple<string, string, CompareOperator>> t1_where_vals = null,
+                                Collection<Tuple<string, string, CompareOperator>> t2_where_vals = null);
 
         string BuildBasicSelectQuery(string table,
                                     Collection<string> columnsToReturn,
-                                    Collection<Tuple<string, string, CompareOperator>> where_vals,
-                                    string order_col);
+                                    Collection<Tuple<string, string, CompareOperator>> where_vals = null,
+                                    string order_col = null);
 
         // Return value in quotes, double single-quotes if there are single quotes in the value
         string GetQuotedValue(string value, bool treatBlankAsBlank = false);

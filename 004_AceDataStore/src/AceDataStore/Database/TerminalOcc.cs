@@ -9,7 +9,7 @@ namespace Autodesk.Electrical.Database
         public TerminalOcc()
         {
         }
-        public TerminalOcc(OccType type, OccID id, Component comp, string number = null)
+        public TerminalOcc(OccType type, OccID id, Component comp = null, string number = null)
             : base(type, id, comp)
         {
             m_Number = number;

@@ -83,7 +83,7 @@ namespace Autodesk.Electrical.Database
         }
         public bool deleteCategory(string catName)
         {
-            return deleteCategory(catName);
+            return _sqlStoreImpl.deleteCategory(catName);
         }
         public bool getCurAttribNames(out string[] attribNames)
         {

@@ -52,10 +52,10 @@ namespace Autodesk.Electrical.Data
             { 
                 get 
                 { 
-                    return null != _dictionary && _dictionary.Contains(dwgIndex) ? _dictionary[dwgIndex] as string : null; 
+                    return null != _dictionary && _dictionary.Contains(dwgIndex) ? _dictionary[(object)dwgIndex] as string : null; 
                 }
                 set { 
-                         if (null != _dictionary) _dictionary[dwgIndex] = value;
+                         if (null != _dictionary) _dictionary[(object)dwgIndex] = value;
                     }
             }
             #endregion
@@ -79,7 +79,7 @@ namespace Autodesk.Electrical.Data
         public CategoryEvaluator(string catalogDbFileName, string altCatalogDbFileName)
         {
             mCatStoreTableNames = getTableNames(catalogDbFileName);
-            if (CatalogStoreFactory.Instance.DbMode == CatalogDbMode.LocalOnly && 
+            if (CatalogStoreFactory.Instance.DbMode == DbStoreMode.AccessMode && 
                 string.Compare(catalogDbFileName, altCatalogDbFileName, StringComparison.OrdinalIgnoreCase) != 0)
             {
                 mAltCatStoreTableNames = getTableNames(altCatalogDbFileName);
@@ -216,7 +216,7 @@ namespace Autodesk.Electrical.Data
         List<string> getTableNames(string dbFileName)
         {
             List<string> tableNames = null;
-            if (CatalogStoreFactory.Instance.DbMode == CatalogDbMode.LocalOnly)
+            if (CatalogStoreFactory.Instance.DbMode == DbStoreMode.AccessMode)
             {
                 if (string.IsNullOrEmpty(dbFileName) || !File.Exists(dbFileName))
                     return tableNames;
@@ -315,7 +315,7 @@ namespace Autodesk.Electrical.Data
         List<string> mAltCatStoreTableNames;
     }
 
-    public class CompOccConn : DataObject<WDOccConn>
+    public class CompOccConn : DataObject
     {
         public CompOccConn(CompOccConnPt connPtStart, CompOccConnPt connPtEnd)
         {
@@ -328,7 +328,7 @@ namespace Autodesk.Electrical.Data
         public OccID CableOccId { get; set; }
     }
 
-    public class CompOccConnPt : DataObject<WDOccConnPt>
+    public class CompOccConnPt : DataObject
     {
         public CompOccConnPt(OccID compOccId, OccID pinOccId)
         {

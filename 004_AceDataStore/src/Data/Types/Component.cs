@@ -5,7 +5,7 @@ namespace Autodesk.Electrical.Data
 {
     #region Component
     [Serializable]
-    public class Component : DataObject<WDComp>
+    public class Component : DataObject
     {
 
         #region Properties

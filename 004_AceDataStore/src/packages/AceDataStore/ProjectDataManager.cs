@@ -109,15 +109,19 @@ namespace Autodesk.Electrical.Data
         }
         public static IProjectDataAPI CreateFromMdb(string mdbPath)
         {
+            IProjectDataAPI data;
+            if (_allData.TryGetValue(mdbPath.ToUpperInvariant(), out data))
+                return data;
+
             if (_currentManagerImpl == null)
                 return null;
 
-            IProjectDataAPI data = _currentManagerImpl.CreateFromMdb(mdbPath);
+            data = _currentManagerImpl.CreateFromMdb(mdbPath);
 
             if (data == null)
                 return null;
 
-            _allData.Add(mdbPath, data);
+            _allData.Add(mdbPath.ToUpperInvariant(), data);
             return data;
         }
 

@@ -25,6 +25,10 @@ namespace Autodesk.Electrical.Database
         }
 
         public DataStore DbStore { get { return _accessStoreImpl.DbStore; } }
+        /// <summary>The catalog database file.</summary>
+        public string FileName { get => DbStore.ConnectionContext; set => DbStore.ConnectionContext = value; }
+        public bool connect() => DbStore.connect();
+        public void disconnect() => DbStore.disconnect();
         public string PrimaryDbConnString { get; set; }
 
         #region CATALOG INTERFACE METHODS

@@ -367,7 +367,7 @@ namespace Autodesk.Electrical.Database
         /// <returns>Name of the category as it is defined in the catalogue.</returns>
         public string getCategoryDescription(string catName)
         {
-            if (mCatDescs.Count == 0)
+            if (mCatDescs == null || mCatDescs.Count == 0)
             {
                 getCategoryDescriptions();
             }

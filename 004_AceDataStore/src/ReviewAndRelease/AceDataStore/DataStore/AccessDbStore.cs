@@ -618,10 +618,13 @@ namespace Autodesk.Electrical.Database
                             using (OleDbCommand deleteCmd = buildEditDeleteCommand(colNames, catTableName))
                             {
                                 ada.InsertCommand = insertCmd;
+                                ada.InsertCommand.Connection = c;
                                 ada.InsertCommand.Transaction = transaction;
                                 ada.UpdateCommand = updateCmd;
+                                ada.UpdateCommand.Connection = c;
                                 ada.UpdateCommand.Transaction = transaction;
                                 ada.DeleteCommand = deleteCmd;
+                                ada.DeleteCommand.Connection = c;
                                 ada.DeleteCommand.Transaction = transaction;
 
                                 ada.RowUpdated += editUpdate_DataAdapter_RowUpdated;
@@ -637,7 +640,7 @@ namespace Autodesk.Electrical.Database
             catch (Exception)
             {
                 success = false;
-                transaction?.Rollback();
+                try { transaction?.Rollback(); } catch (Exception) { }
             }
             return success;
         }

@@ -361,7 +361,7 @@ namespace Autodesk.Electrical.Data
                                 string wlay1 = connDr["WLAY1"].ToString();
                                 if (false == string.IsNullOrEmpty(wlay1))
                                 {
-                                    conn.Attributes.Add("WLAY1", wlay1);
+                                    conn.Attributes["WLAY1"] = wlay1;
                                 }
 
                                 if (dwgIdx1 > 0 && false == string.IsNullOrEmpty(wlay1))
@@ -463,7 +463,7 @@ namespace Autodesk.Electrical.Data
         /// <param name="altCatalogDbFileName">name of the override (alternate) catalog database file</param>
         public void initCategoryEvaluator(string catalogDbFileName, string altCatalogDbFileName)
         {
-            mCache.CategoryEval = new Autodesk.Electrical.Data.CategoryEvaluator
+            mCache?.CategoryEval = new Autodesk.Electrical.Data.CategoryEvaluator
                     (catalogDbFileName, altCatalogDbFileName);
         }
 
@@ -623,6 +623,7 @@ namespace Autodesk.Electrical.Data
                 return false;
             }
 
+            if (mCache != null) mCache.DrawingNameIndex = null;
             return DBProjectDataHelper.updateDrawingDwgName(dwgIndex, newDwgId, mData) &&
                 DBProjectDataHelper.updateFileTimeDwgName(dwgIndex, newDwgId, mData);
         }
@@ -1693,7 +1694,7 @@ namespace Autodesk.Electrical.Data
                                     if (includeSelf || (!compOccId.Equals(rOccId)))
                                     {
                                         OccType rOccType = DBProjectDataHelper.getCompOccTypeFromPar1Chld2Value(dr["PAR1_CHLD2"].ToString());
-                                        if (OccType.None != rOccType)
+                                        if (OccType.Unknown != rOccType)
                                         {
                                             Collection<string> dwgPropNames = new Collection<string>();
                                             dwgPropNames.Add("SHEET");
@@ -1963,7 +1964,7 @@ namespace Autodesk.Electrical.Data
                                 foreach (DataRow dr in table.Rows)
                                 {
                                     OccType rOccType = DBProjectDataHelper.getCompOccTypeFromPar1Chld2Value(dr["PAR1_CHLD2"].ToString());
-                                    if (OccType.None != rOccType)
+                                    if (OccType.Unknown != rOccType)
                                     {
                                         OccID occId = new OccID(dwgId.DrawingPath, dr["HDL"].ToString(), dwgIndex);
 
@@ -2258,7 +2259,7 @@ namespace Autodesk.Electrical.Data
                     if (null != mCache.DrawingProperties &&
                         mCache.DrawingProperties.Contains(dwgIndex))
                     {
-                        OrderedDictionary drawingProperties = mCache.DrawingProperties[dwgIndex] as OrderedDictionary;
+                        OrderedDictionary drawingProperties = mCache.DrawingProperties[(object)dwgIndex] as OrderedDictionary;
                         if (drawingProperties != null)
                         {
                             foreach (string attrName in propNames)
@@ -2303,7 +2304,7 @@ namespace Autodesk.Electrical.Data
                 if (mCache.DrawingProperties.Contains(dwgIndex))
                 {
                     OrderedDictionary drawingProperties = 
-                        mCache.DrawingProperties[dwgIndex] as OrderedDictionary;
+                        mCache.DrawingProperties[(object)dwgIndex] as OrderedDictionary;
                     if (null != drawingProperties)
                     {
                         IDictionaryEnumerator itr = dwgProps.GetEnumerator();
@@ -2675,7 +2676,7 @@ namespace Autodesk.Electrical.Data
         /// <returns>Component category</returns>
         private string GetCatalogCategoryFromWDBlockName(string wdBlkNam, bool bIsPanel)
         {
-            if (null != mCache.CategoryEval)
+            if (null != mCache?.CategoryEval)
             {
                 return mCache.CategoryEval.evaluate(wdBlkNam, bIsPanel);
             }
@@ -2745,6 +2746,9 @@ namespace Autodesk.Electrical.Data
                 columnSelect.Add("TAGNAME");
                 columnSelect.Add("INST");
                 columnSelect.Add("LOC");
+                columnSelect.Add("CAT");
+                columnSelect.Add("MFG");
+                columnSelect.Add("ASSYCODE");
                 bool bNotNeeded = false;
                 DBProjectDataHelper.PopulateColumnSelect(attributeNames, ref columnSelect, null, out bNotNeeded);
 
@@ -4008,7 +4012,7 @@ namespace Autodesk.Electrical.Data
                                 if (includeSelf || (false == compOccId.Equals(rOccId)))
                                 {
                                     OccType rOccType = DBProjectDataHelper.getCompOccTypeFromSignalTypeValue(dr["TYP"].ToString());
-                                    if (OccType.None != rOccType)
+                                    if (OccType.Unknown != rOccType)
                                     {
                                         Collection<string> dwgPropNames = new Collection<string>();
                                         dwgPropNames.Add("SHEET");
