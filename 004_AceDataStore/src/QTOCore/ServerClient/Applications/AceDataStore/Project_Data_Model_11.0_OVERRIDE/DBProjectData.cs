@@ -2488,9 +2488,24 @@ namespace Autodesk.Electrical.Data
         /// Retrieves the drawing path, using database query, given the drawing index.
         /// </summary>
         /// <param name="dwgIndex">The drawing index</param>
-        /// <returns>always null</returns>
+        /// <returns>drawing path if found, null otherwise</returns>
         private string getDrawingNameByQuery(int dwgIndex)
         {
+            Collection<string> columnSelect = new Collection<string>();
+            columnSelect.Add("DWGNAME");
+
+            Collection<Tuple<string, string, CompareOperator>> whereValues = new Collection<Tuple<string, string, CompareOperator>>();
+            whereValues.Add(Tuple.Create<string, string, CompareOperator>("DWGIDX", dwgIndex.ToString(), CompareOperator.In));
+
+            string queryStr = QueryBuilder.BuildBasicSelectQuery("PDS_DWGINDEX", columnSelect, whereValues, null);
+            if (false == string.IsNullOrWhiteSpace(queryStr))
+            {
+                DataTable table = null;
+                if (execQuery(queryStr, ref table) && table.Rows.Count > 0)
+                {
+                    return table.Rows[0]["DWGNAME"].ToString();
+                }
+            }
             return null;
         }
 
