@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using Autodesk.Electrical.Data;
-using Microsoft.Data.Sqlite;
 using Xunit;
 using P = Autodesk.Electrical.Data.ProjectPrimitives;
 
@@ -22,15 +21,6 @@ namespace AceDataStore.Tests
             string dir = "PRJ" + Guid.NewGuid().ToString("N").ToUpperInvariant();
             Directory.CreateDirectory(dir);
             return dir;
-        }
-
-        static void Exec(string mdb, string sql)
-        {
-            using var conn = new SqliteConnection($"Data Source={mdb};Pooling=False");
-            conn.Open();
-            using var cmd = conn.CreateCommand();
-            cmd.CommandText = sql;
-            cmd.ExecuteNonQuery();
         }
 
         static DataObject<T> Row<T>(params (T key, string value)[] values) where T : Enum
@@ -59,7 +49,7 @@ namespace AceDataStore.Tests
             ProjectDataManager.ConnectionContext = "MDB FOLDER=" + folder;
             IProjectDataAPI data = ProjectDataManager.Create("demo.wdp");
             Assert.True(data.VerifyDataStructure());
-            Exec(Path.Combine(folder, "DEMO.mdb"), "DROP TABLE WNUM;");
+            TestScript.Run(Path.Combine(folder, "DEMO.mdb"), "DROP TABLE WNUM;");
             Assert.True(data.VerifyDataStructure());                        // makes the missing table again
             Assert.True(data.setDrawingIndex(SchId, 1));
             Assert.True(data.addObject(SchId, Row((P.WireNo.kWireNo, "101"), (P.WireNo.kHDL, "h=8A0"))));
@@ -143,7 +133,7 @@ namespace AceDataStore.Tests
             Assert.Empty(data.getRelatedComponentOccs(OccType.Destination, new OccID(Sch, "h=7A0"), false));
 
             // The wire connections come from the from-to update, which the API does not write: a script puts one in.
-            Exec(Path.Combine(folder, "WIRES.mdb"), File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "project_wires.sql")));
+            TestScript.Run(Path.Combine(folder, "WIRES.mdb"), "project_wires.sql");
             // Without the cache the drawing names are read by query.
             Assert.True(ProjectDataManager.Remove("WIRES"));
             data = ProjectDataManager.Create("WIRES", false);

@@ -25,7 +25,7 @@ namespace Autodesk.Electrical.Database
 
         public static bool isThisType(DataTable table)
         {
-            return isNamedType(table, "_PINLIST", 8, 0);
+            return SQLPinlistTableValidator.isThisType(table);
         }
     }
 
@@ -61,7 +61,7 @@ namespace Autodesk.Electrical.Database
 
         public static bool isThisType(DataTable table)
         {
-            return isNamedType(table, "_TERMPROPS", 9, 0);
+            return SQLTermPropsTableValidator.isThisType(table);
         }
     }
 
