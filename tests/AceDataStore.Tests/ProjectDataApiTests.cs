@@ -90,6 +90,7 @@ namespace AceDataStore.Tests
             Assert.True(data.deleteAllReferencesToDrawing(PnlId));
             Assert.True(data.deleteDrawing(PnlId));
             Assert.Equal(new[] { $"1 {renamed.DrawingPath}" }, data.getAllDrawingNames().Select(d => $"{d.Key} {d.Value}"));
+            Assert.False(data.ErrorDataLog.HasErrors);                       // every table the clean-up names is there
             Assert.True(ProjectDataManager.Remove("demo.wdp"));
             Directory.Delete(folder, true);
         }
