@@ -2234,6 +2234,29 @@ namespace Autodesk.Mechatronics.CommonCtrls
             }
         }
 
+        /// <summary>
+        /// Adds one row per item to the export table: the state, then the value of each column by its name.
+        /// </summary>
+        private void GetGridRowValues<T>(ObservableCollection<T> items, ref DataTable dt) where T : ComparableObject<T>
+        {
+            if (items == null)
+            {
+                return;
+            }
+
+            foreach (T item in items)
+            {
+                DataRow row = dt.NewRow();
+                row[0] = (object)item.StateDescription ?? DBNull.Value;
+                for (int i = 1; i < dt.Columns.Count; i++)
+                {
+                    ComparableObjectPropertyValue value = item.GetPropertyValue(dt.Columns[i].ColumnName);
+                    row[i] = (value == null || value.Value == null) ? DBNull.Value : value.Value;
+                }
+                dt.Rows.Add(row);
+            }
+        }
+
         private void DataGrid_UnselectAllCell(object sender, RoutedEventArgs e)
         {
             if (e.OriginalSource is DataGrid)
