@@ -286,6 +286,7 @@ namespace Autodesk.Electrical.AceCatalogBrowser
                 BitmapImage bi = new BitmapImage();
                 bi.BeginInit();
                 bi.StreamSource = stream;
+                bi.CacheOption = BitmapCacheOption.OnLoad;
                 bi.EndInit();
                 stream.Close();
 
@@ -823,7 +824,7 @@ namespace Autodesk.Electrical.AceCatalogBrowser
             if (!string.IsNullOrEmpty(pinList))
             {
                 //If pin list is valid and has more information
-                if (!pinList.Contains(((int)LispDataType.Nil).ToString()))
+                if (pinList.Contains(strPropCode))
                 {
                     pinList = pinList.Trim(blankAndParan);
                     string[] allPins = pinList.Split(blankAndParan);
@@ -994,7 +995,7 @@ namespace Autodesk.Electrical.AceCatalogBrowser
 
             //In edit mode we have to get custom text value coming from symbol attributes
             string textValue = catalogItemInfo.TextVal;
-            if (this.ModeType == Mode.Edit)
+            if (this.ModeType == Mode.Emx)
             {
                 //get text value from Cat Lkup data
                 catLkupData = GetCatalogData();
@@ -1103,7 +1104,7 @@ namespace Autodesk.Electrical.AceCatalogBrowser
             string acadCmd = string.Empty;
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
 
-            if (this.ModeType == Mode.Edit)
+            if (this.ModeType == Mode.Emx)
             {
                 acadCmd = "AEEMXCATALOGICONMENU ";
             }

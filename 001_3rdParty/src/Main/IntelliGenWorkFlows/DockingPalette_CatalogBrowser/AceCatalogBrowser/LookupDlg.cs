@@ -64,7 +64,7 @@ namespace Autodesk.Electrical.AceCatalogBrowser
 			if (dialogResult != null && (bool)dialogResult)
 			{
 				RowInfo rowInfo = windowHost.GetSelectedCatalogItem();
-				string dbPath = ((Autodesk.Electrical.Database.AccessDbStore)CatalogGridViewModel.GetInstance(true).CatalogStore).FileName;
+				string dbPath = CatalogGridViewModel.GetInstance(true).CatalogStore.FileName;
 				data.DBFileName = dbPath;
 				returnBuffer = LispUtil.createLookupReturnBuf(data, rowInfo);
 			}

@@ -10,6 +10,7 @@ using Autodesk.AutoCAD.Geometry;
 using System.Windows.Interop;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.EditorInput;
+using Autodesk.Electrical.SharedControl;
 
 namespace Autodesk.Electrical.AceCatalogBrowser
 {
