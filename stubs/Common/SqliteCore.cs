@@ -32,7 +32,7 @@ namespace System.Data.OleDb
 #endif
 
     /// <summary>What went wrong in SQLite, in the terms both providers report.</summary>
-    internal enum Fault { NoTable, NoColumn, Command, CantOpen, Broken, ReadOnly, Busy, Constraint }
+    internal enum Fault { NoTable, NoColumn, Statement, CantOpen, Broken, ReadOnly, Busy, Constraint }
 
     internal static partial class SqliteCore
     {
@@ -46,13 +46,13 @@ namespace System.Data.OleDb
                 case 1:
                     if (e.Message.Contains("no such table")) return Fault.NoTable;
                     if (e.Message.Contains("no such column") || e.Message.Contains("has no column named")) return Fault.NoColumn;
-                    return Fault.Command;
+                    return Fault.Statement;
                 case 5: case 6: return Fault.Busy;
                 case 8: return Fault.ReadOnly;
                 case 14: return Fault.CantOpen;
                 case 10: case 11: case 26: return Fault.Broken;
                 case 19: return Fault.Constraint;
-                default: return Fault.Command;
+                default: return Fault.Statement;
             }
         }
 
@@ -114,7 +114,7 @@ namespace System.Data.OleDb
             for (int i = 0; i < toks.Count; i++)
             {
                 string t = toks[i].Text;
-                if (toks[i].Kind == Tk.Param && (t == "?" || t.Skip(1).All(char.IsDigit)))
+                if (toks[i].Kind == Tk.Param && (t == "?" || (t.Length > 1 && t.Skip(1).All(char.IsDigit))))
                     toks[i] = new Tok(Tk.Param, "@__p" + ++markers);
             }
             var result = new StringBuilder();
