@@ -339,7 +339,12 @@ namespace System.Data.OleDb
                 return false;
             def.RemoveRange(type, Math.Min(end, def.Count - 1) - type + 1);
             def.Insert(type, new Tok(Tk.Word, replacement));
-            return kind is "COUNTER" or "AUTOINCREMENT";
+            if (!(kind is "COUNTER" or "AUTOINCREMENT"))
+                return false;
+            int key = def.FindIndex(type + 1, x => x.Is("PRIMARY")), from = def.FindIndex(type + 1, x => x.Is("CONSTRAINT"));
+            if (key > 0) // the column's own [CONSTRAINT name] PRIMARY KEY: the replacement says it already
+                def.RemoveRange(from > 0 && from < key ? from : key, next(def, key) + 1 - (from > 0 && from < key ? from : key));
+            return true;
         }
 
         /// <summary>T-SQL fn_my_permissions(NULL, 'DATABASE') -> the permissions the database file actually gives.</summary>
@@ -398,10 +403,10 @@ namespace System.Data.OleDb
                 row["DataType"] = type;
                 row["ColumnSize"] = type == typeof(int) ? 4 : type != typeof(string) ? -1
                     : textSize(conn, row["BaseTableName"] as string, row["BaseColumnName"] as string);
-                if (row["IsKey"] is true)
-                    row["AllowDBNull"] = false; // SQLite reports its INTEGER PRIMARY KEY as nullable
                 if (!behavior.HasFlag(CommandBehavior.KeyInfo) && !row.IsNull("IsKey"))
                     row["IsKey"] = false;
+                else if (row["IsKey"] is true)
+                    row["AllowDBNull"] = false; // SQLite reports its INTEGER PRIMARY KEY as nullable
             }
             return schema;
         }
