@@ -341,9 +341,14 @@ namespace System.Data.OleDb
             def.Insert(type, new Tok(Tk.Word, replacement));
             if (!(kind is "COUNTER" or "AUTOINCREMENT"))
                 return false;
-            int key = def.FindIndex(type + 1, x => x.Is("PRIMARY")), from = def.FindIndex(type + 1, x => x.Is("CONSTRAINT"));
+            int key = def.FindIndex(type + 1, x => x.Is("PRIMARY"));
             if (key > 0) // the column's own [CONSTRAINT name] PRIMARY KEY: the replacement says it already
-                def.RemoveRange(from > 0 && from < key ? from : key, next(def, key) + 1 - (from > 0 && from < key ? from : key));
+            {
+                int from = def.FindIndex(type + 1, x => x.Is("CONSTRAINT"));
+                if (from < 0 || from > key)
+                    from = key;
+                def.RemoveRange(from, next(def, key) + 1 - from);
+            }
             return true;
         }
 
