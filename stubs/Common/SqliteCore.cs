@@ -32,7 +32,7 @@ namespace System.Data.OleDb
 #endif
 
     /// <summary>What went wrong in SQLite, in the terms both providers report.</summary>
-    internal enum Fault { NoTable, NoColumn, Command, CantOpen, Broken, ReadOnly, Busy, Constraint }
+    internal enum Fault { NoTable, NoColumn, Statement, CantOpen, Broken, ReadOnly, Busy, Constraint }
 
     internal static partial class SqliteCore
     {
@@ -46,13 +46,13 @@ namespace System.Data.OleDb
                 case 1:
                     if (e.Message.Contains("no such table")) return Fault.NoTable;
                     if (e.Message.Contains("no such column") || e.Message.Contains("has no column named")) return Fault.NoColumn;
-                    return Fault.Command;
+                    return Fault.Statement;
                 case 5: case 6: return Fault.Busy;
                 case 8: return Fault.ReadOnly;
                 case 14: return Fault.CantOpen;
                 case 10: case 11: case 26: return Fault.Broken;
                 case 19: return Fault.Constraint;
-                default: return Fault.Command;
+                default: return Fault.Statement;
             }
         }
 
@@ -114,7 +114,7 @@ namespace System.Data.OleDb
             for (int i = 0; i < toks.Count; i++)
             {
                 string t = toks[i].Text;
-                if (toks[i].Kind == Tk.Param && (t == "?" || t.Skip(1).All(char.IsDigit)))
+                if (toks[i].Kind == Tk.Param && (t == "?" || (t.Length > 1 && t.Skip(1).All(char.IsDigit))))
                     toks[i] = new Tok(Tk.Param, "@__p" + ++markers);
             }
             var result = new StringBuilder();
@@ -339,7 +339,17 @@ namespace System.Data.OleDb
                 return false;
             def.RemoveRange(type, Math.Min(end, def.Count - 1) - type + 1);
             def.Insert(type, new Tok(Tk.Word, replacement));
-            return kind is "COUNTER" or "AUTOINCREMENT";
+            if (!(kind is "COUNTER" or "AUTOINCREMENT"))
+                return false;
+            int key = def.FindIndex(type + 1, x => x.Is("PRIMARY"));
+            if (key > 0) // the column's own [CONSTRAINT name] PRIMARY KEY: the replacement says it already
+            {
+                int from = def.FindIndex(type + 1, x => x.Is("CONSTRAINT"));
+                if (from < 0 || from > key)
+                    from = key;
+                def.RemoveRange(from, next(def, key) + 1 - from);
+            }
+            return true;
         }
 
         /// <summary>T-SQL fn_my_permissions(NULL, 'DATABASE') -> the permissions the database file actually gives.</summary>
@@ -398,10 +408,10 @@ namespace System.Data.OleDb
                 row["DataType"] = type;
                 row["ColumnSize"] = type == typeof(int) ? 4 : type != typeof(string) ? -1
                     : textSize(conn, row["BaseTableName"] as string, row["BaseColumnName"] as string);
-                if (row["IsKey"] is true)
-                    row["AllowDBNull"] = false; // SQLite reports its INTEGER PRIMARY KEY as nullable
                 if (!behavior.HasFlag(CommandBehavior.KeyInfo) && !row.IsNull("IsKey"))
                     row["IsKey"] = false;
+                else if (row["IsKey"] is true)
+                    row["AllowDBNull"] = false; // SQLite reports its INTEGER PRIMARY KEY as nullable
             }
             return schema;
         }
