@@ -73,7 +73,15 @@ namespace Autodesk.Electrical.Database
         /// <summary>
         /// All components in a panel
         /// </summary>
-        AllComponents = GenericPanel | GenericParent | GenericChild | Source | Destination | SourceStandalone | DestinationStandalone | PanelTerminal | SchematicTerminal
+        AllComponents = GenericPanel | GenericParent | GenericChild | Source | Destination | SourceStandalone | DestinationStandalone | PanelTerminal | SchematicTerminal,
+        /// <summary>
+        /// Names of the older vocabulary, as the mechatronics plug-in spells them.
+        /// </summary>
+        occTypePanel = GenericPanel, occTypeSchematic = GenericParent, occTypePlaceholder = GenericChild,
+        occTypeMisc = Source | Destination | SourceStandalone | DestinationStandalone,
+        LogCompInstance = GenericPanel | GenericParent | GenericChild, PanelCompInstance = GenericPanel,
+        Terminal = PanelTerminal | SchematicTerminal, SchTerminal = SchematicTerminal, TerminalDiagram = PanelTerminal,
+        Connector = GenericParent, Plug = GenericChild, ALL_COMPONENTS = AllComponents
     }
 
     public enum OccGenericType
@@ -97,6 +105,11 @@ namespace Autodesk.Electrical.Database
         /// <summary>
         /// Wired IO Module part
         /// </summary>
-        PLCIO = 0x8
+        PLCIO = 0x8,
+        /// <summary>
+        /// Names of the older vocabulary, as the mechatronics plug-in spells them.
+        /// </summary>
+        UNDEFINED = Unknown, NULL = Unknown, PLC = PLCIO,
+        Connector = BasicConnector, Plug = ParaConnector, CONNECTORPLUG = BasicConnector, CONNECTORMATE = ParaConnector
     }
 }
