@@ -250,7 +250,7 @@ namespace Autodesk.Electrical.Mechatronics
             EMXDataUpdateCommand cmd = null;
             switch (cmdType)
             {
-                case EMXDataUpdateCommandType.REFRESH:
+                case EMXDataUpdateCommandType.LOCALREFRESH:
                     cmd = new RefreshUpdateCommand(cmdMode);
                     break;
                 case EMXDataUpdateCommandType.SHARESYNC:
@@ -302,7 +302,7 @@ namespace Autodesk.Electrical.Mechatronics
                     if (cmd.IsCheckVeto)
                     {
                         TaskDialogUtils.TaskDialogType type2Show = TaskDialogUtils.TaskDialogType.MechatronicsSyncInProgress;
-                        if (cmd.CommandType == EMXDataUpdateCommandType.REFRESH)
+                        if (cmd.CommandType == EMXDataUpdateCommandType.LOCALREFRESH)
                         {
                             type2Show = TaskDialogUtils.TaskDialogType.MechatronicsRefreshInProgress;
                         }
@@ -369,7 +369,7 @@ namespace Autodesk.Electrical.Mechatronics
 
                 if (string.IsNullOrEmpty(acadRootPath))
                 {
-                    HostApplicationServices.Current.FindFile("acad.exe", null, FindFileHint.Default);
+                    acadRootPath = Path.GetDirectoryName(HostApplicationServices.Current.FindFile("acad.exe", null, FindFileHint.Default));
                 }
 
                 if (string.IsNullOrEmpty(acadRootPath))

@@ -395,7 +395,7 @@ namespace Autodesk.Electrical.Mechatronics
             {
                 if (m_isInProgress == true)
                 {
-                    m_endCmdCallback((m_bFailed ? EMXCommandReturnStatus.Fail : EMXCommandReturnStatus.Succeed));
+                    m_endCmdCallback((m_bFailed ? EMXCommandReturnStatus.Fail : EMXCommandReturnStatus.Successful));
                 }
                 else  
                 {    

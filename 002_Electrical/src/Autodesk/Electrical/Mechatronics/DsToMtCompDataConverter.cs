@@ -377,8 +377,8 @@ namespace Autodesk.Electrical.Mechatronics
                         compData.SetAttributeValue(ComponentData.NAME, name);
 
                     //Get the attribute dCropper from the component occurrence:
-                    if(compOcc.OccurrenceGenericType == OccGenericType.occGenericTypeSchematic 
-                        || compOcc.OccurrenceGenericType == OccGenericType.occGenericTypePlaceholder)
+                    if(compOcc.OccurrenceType == OccType.occTypeSchematic 
+                        || compOcc.OccurrenceType == OccType.occTypePlaceholder)
                     {
                         string dCropper = compOcc.Attributes[TARGET_DISPNAME_ATTRIBUTE] as string;
 
@@ -587,7 +587,7 @@ namespace Autodesk.Electrical.Mechatronics
                         {
                             if(tempDict.Contains(pinIndex))
                             {
-                                tgtCPD = tempDict[pinIndex] as ComponentPinData;
+                                tgtCPD = tempDict[(object)pinIndex] as ComponentPinData;
                                 if (tgtCPD != null)
                                 {
                                     //compile outstanding cpd's doc handle info (which shouldn't be said to be duplicating info) into 

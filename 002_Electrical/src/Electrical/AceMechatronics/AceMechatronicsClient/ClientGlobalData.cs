@@ -1,5 +1,4 @@
 using System;
-using Autodesk.Electrical.Mechatronics.Environment;
 
 namespace Autodesk.Electrical.Mechatronics
 {

@@ -4,6 +4,8 @@ using System.Collections.ObjectModel;
 using Autodesk.Mechatronics.Core;
 using System.Collections.Specialized;
 using Autodesk.Electrical.Database;
+using Component = Autodesk.Mechatronics.Core.Component;
+using Terminal = Autodesk.Mechatronics.Core.Terminal;
 
 namespace Autodesk.Electrical.Mechatronics
 {

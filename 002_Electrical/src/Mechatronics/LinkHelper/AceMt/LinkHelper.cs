@@ -48,7 +48,7 @@ namespace Autodesk.Electrical.Mechatronics
                 {
                     return false;
                 }
-                helper.ProjectStore.Mode = ProjectStoreOpMode.All;
+                helper.ProjectStore.OpMode = ProjectStoreOpMode.MultiBOM;
                 findResult = FindComponentData(helper.ProjectStore, dwg, handle, out compDataResults);
                 if (!findResult)
                 {
@@ -153,7 +153,7 @@ namespace Autodesk.Electrical.Mechatronics
             Collection<TerminalOcc> panelOccs = new Collection<TerminalOcc>();
             foreach (TerminalOcc cOcc in cOccs)
             {
-                if (cOcc.OccurrenceType == OccType.PanelCompInstance)
+                if (cOcc.OccurrenceType == OccType.TerminalDiagram)
                 {
                     panelOccs.Add(cOcc);
                 }

@@ -207,7 +207,7 @@ namespace Autodesk.Electrical.Mechatronics
                 string mechatronicsProjectPath = string.Empty;
 
                 // ファイルブラウズを起動する
-                if (UIUtils.BrowseMtLinkFile(this, ref mechatronicsProjectPath))
+                if (UIUtils.BrowseMtLinkFile(this, out mechatronicsProjectPath))
                 {
                     // ファイルが指定された場合、処理を継続する
                     // もし、ユーザがファイルブラウズの初期ディレクトリを修正したり、
@@ -284,7 +284,7 @@ namespace Autodesk.Electrical.Mechatronics
             string path2 = Path.Combine(path1, _data.MtProjectName + ".log");
             if (File.Exists(path2))
             {
-                System.Diagnostics.Process.Start(path2);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(path2) { UseShellExecute = true });
             }
             else
             {

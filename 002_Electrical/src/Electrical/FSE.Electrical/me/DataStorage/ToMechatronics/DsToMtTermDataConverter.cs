@@ -5,6 +5,7 @@ using Autodesk.Electrical.Database;
 using Autodesk.Mechatronics.Core;
 using System.Collections.Specialized;
 using System.Collections.ObjectModel;
+using Terminal = Autodesk.Electrical.Database.Terminal;
 
 namespace Autodesk.Electrical.Mechatronics
 {
