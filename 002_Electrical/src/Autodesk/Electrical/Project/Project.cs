@@ -54,11 +54,11 @@ namespace Autodesk.Electrical.Project
             return _instance;
         }
 
-        public LocationViewStatus Status { get; private set; }
+        private LocationViewStatus _status;
 
         public void SetLocationViewStatus(LocationViewStatus status)
         {
-            Status = status;
+            _status = status;
         }
     }
 
@@ -135,13 +135,15 @@ namespace Autodesk.Electrical.Project
         }
 
         /// <summary>
-        /// The drawings of the project: drawing index (1 = first in the project file) to full path.
+        /// The drawings of the project: drawing index to drawing file, as the project database numbers them.
         /// </summary>
         public IDictionary<int, string> GetFileIds()
         {
-            var fileIds = new Dictionary<int, string>();
-            foreach (string drawing in ReadLines().Where(IsDrawingLine))
-                fileIds.Add(fileIds.Count + 1, ToAbsolutePath(drawing));
+            var store = new Autodesk.Electrical.Database.ProjectStore(GetDbFullPath());
+            if (!store.connect())
+                return new Dictionary<int, string>();
+            IDictionary<int, string> fileIds = store.getAllDrawingNames();
+            store.disconnect();
             return fileIds;
         }
 

@@ -50,7 +50,8 @@ namespace Autodesk.Electrical.Mechatronics
 
         /// <summary>
         /// Enters the environment of the active project: the active mechatronics application opens the linked
-        /// mechatronics project (if any), then the given data update runs.
+        /// mechatronics project and shares it (else it works on the project's own, local data), then the given
+        /// data update runs.
         /// </summary>
         public static void EnterAceProjectEnvironment(EMXDataUpdateCommandType cmdType)
         {
@@ -62,8 +63,9 @@ namespace Autodesk.Electrical.Mechatronics
             app.SetLocalStorePath(getMtLocalStorePath());
             app.SetProjectLocalGUID(GetAceLocalProjectGuid().ToString());
             string mtPrjPath = string.Empty, mtPrjKey = string.Empty;
-            if (prj.GetProjectData(ref mtPrjPath, ref mtPrjKey, false) && File.Exists(mtPrjPath + GetMtProjectFileExtension(true)))
-                app.OpenProject(Path.GetFileName(mtPrjPath), Path.GetDirectoryName(mtPrjPath));
+            bool linked = prj.GetProjectData(ref mtPrjPath, ref mtPrjKey, false);
+            app.SetProjectActivateMode(linked ? ProjectActivateMode.Shared : ProjectActivateMode.AceLocal);
+            app.OpenProject(linked ? Path.GetFileName(mtPrjPath) : null, linked ? Path.GetDirectoryName(mtPrjPath) : null);
 
             EMXDataCmdManager.SendCommandToExecute(cmdType);
         }
@@ -160,6 +162,7 @@ namespace Autodesk.Electrical.Mechatronics
             if (string.IsNullOrEmpty(dirAndName) || !File.Exists(dirAndName + GetMtProjectFileExtension(true)))
                 return null;
             ACEApplication app = new ACEApplication();
+            app.SetProjectLocalGUID(GetAceLocalProjectGuid().ToString());
             if (app.OpenProject(Path.GetFileName(dirAndName), Path.GetDirectoryName(dirAndName)))
                 return app;
             app.Dispose();
@@ -218,12 +221,12 @@ namespace Autodesk.Electrical.Mechatronics
 
             using (ACEApplication mtApp = new ACEApplication())
             {
-                // a link file that is not there opens as a new, empty mechatronics project
-                if (!mtApp.OpenProject(name, folder))
-                    return ErrorCode.FailToCreateMechatronicsProjectLink;
+                // a link file that is not there is not opened, but saving creates it
+                mtApp.SetProjectLocalGUID(GetAceLocalProjectGuid().ToString());
+                mtApp.OpenProject(name, folder);
                 UpdateMtProjectDetails(mtApp, prj);
             }
-            return ErrorCode.Succeed;
+            return File.Exists(Path.Combine(folder, name) + GetMtProjectFileExtension(true)) ? ErrorCode.Succeed : ErrorCode.FailToCreateMechatronicsProjectLink;
         }
 
         public static ErrorCode LinkMtProject(string name, string folder, Project.Project prj)
