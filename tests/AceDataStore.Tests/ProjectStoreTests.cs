@@ -69,7 +69,7 @@ namespace AceDataStore.Tests
             Assert.Equal("h=4B0 h=4C0 h=5A0", Handles(store.getTerminalOccsInSameStrip(Terms, new OccID(Sch, "h=4A0"))));
 
             var sameTerm = store.getTerminalOccsForSameTerminal(Terms, new OccID(Sch, "h=4A0"), Props());
-            Assert.Equal(new[] { $"{Sch} h=4A0", $"{Sch} h=4C0", $"{Pnl} h=5A0" }, sameTerm.Select(t => t.ID.DrawingPath + " " + t.ID.EntityHandle).OrderBy(s => s));
+            Assert.Equal(new[] { $"{Pnl} h=5A0", $"{Sch} h=4A0", $"{Sch} h=4C0" }, sameTerm.Select(t => t.ID.DrawingPath + " " + t.ID.EntityHandle).OrderBy(s => s));
             var terminal = (Terminal)sameTerm.First(t => t.OccurrenceType == OccType.SchematicTerminal).Component;
             Assert.Equal(new[] { "1 L1 1", "2 L2 " }, terminal.Levels.OrderBy(l => l.Key).Select(l => $"{l.Key} {l.Value.Attributes["LABEL"]} {l.Value.Attributes["TERM"]}"));
 
