@@ -1,3 +1,4 @@
+using System.Collections.ObjectModel;
 using Autodesk.Electrical.Mechatronics;
 using Autodesk.Electrical.Project;
 using Autodesk.Mechatronics.Core;
@@ -112,6 +113,28 @@ namespace Mechatronics.Tests
 
             Assert.Equal(EMXCommandReturnStatus.Successful, ClientApp.LastSyncStatusForAddin);
             Assert.NotEqual(DateTime.MinValue, ActiveDesign.GetLastSynchronizedTime());
+        }
+
+        [Fact]
+        public void Link_setup_refuses_a_link_file_of_another_project_and_unlinks()
+        {
+            Project first = StartOnProject(linked: true);
+            string mtPath = "", key = "";
+            first.GetProjectData(ref mtPath, ref key, false);
+            Project second = StartOnProject(linked: false);
+            Collection<string> locked = new Collection<string>();
+            ClientApp.LockProjectFiles(ref locked);
+            Assert.True(ClientApp.EnsureFilesLockedBeforeLinkSetup());
+
+            Assert.Equal(ClientApp.ErrorCode.FailToLinkMechatronicsProject_FileAlreadyLinked,
+                         ClientApp.LinkMtProject(Path.GetFileName(mtPath), Path.GetDirectoryName(mtPath), second));
+            Assert.Equal(ClientApp.ErrorCode.Succeed, ClientApp.RelinkMtProject(mtPath + ClientApp.GetMtProjectFileExtension(true), second));
+            using (ACEApplication mtApp = ClientApp.GetMtProject(mtPath))
+                Assert.True(ClientApp.IsMatchingMtApp(mtApp, second.GetProjectID()));
+            Assert.Equal(ClientApp.ErrorCode.Succeed, ClientApp.UnlinkMtProject(Path.GetFileName(mtPath), Path.GetDirectoryName(mtPath), second));
+            Assert.False(second.GetProjectData(ref mtPath, ref key, false));
+            ClientApp.UnlockProjectFiles(locked);
+            Assert.False(ClientApp.EnsureFilesLockedBeforeLinkSetup());
         }
 
         [Fact]

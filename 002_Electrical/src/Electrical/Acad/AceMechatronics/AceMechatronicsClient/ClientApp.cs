@@ -235,9 +235,11 @@ namespace Autodesk.Electrical.Mechatronics
             {
                 if (null == mtApp || null == prj)
                     return ErrorCode.FailToLinkMechatronicsProject;
-                string aceProject = null;
-                if (mtApp.GetLogicalProjectName(ref aceProject) && File.Exists(aceProject) &&
-                    !string.Equals(aceProject, prj.GetProjectID(), StringComparison.OrdinalIgnoreCase))
+                // the other side of the link file is already another ACE project
+                string otherProject = null;
+                if (mtApp.GetPhysicalProjectName(ref otherProject) && File.Exists(otherProject) &&
+                    string.Equals(Path.GetExtension(otherProject), Path.GetExtension(prj.GetProjectID()), StringComparison.OrdinalIgnoreCase) &&
+                    !string.Equals(otherProject, prj.GetProjectID(), StringComparison.OrdinalIgnoreCase))
                     return ErrorCode.FailToLinkMechatronicsProject_FileAlreadyLinked;
                 UpdateMtProjectDetails(mtApp, prj);
             }
