@@ -115,7 +115,7 @@ namespace Autodesk.Electrical.Mechatronics
 
         public static void EndRefreshUI()
         {
-            WriteMessage("Mechatronics data refreshed.");
+            WriteMessage("Mechatronics data refresh ended.");
         }
 
         public static void SetRefreshTimestamp()
@@ -125,7 +125,7 @@ namespace Autodesk.Electrical.Mechatronics
 
         public static void EndSyncUI()
         {
-            WriteMessage("Mechatronics data synchronized.");
+            WriteMessage("Mechatronics data synchronization ended.");
         }
 
         public static void SyncStatusForAddin(EMXCommandReturnStatus status)
