@@ -19,29 +19,10 @@ namespace Autodesk.Electrical.Database
 
         public abstract AceTableType TableType { get; }
 
+        /// <summary>The catalog tables are told apart by the same rules as in SQL Server mode.</summary>
         public static AceTableType DetectTableType(DataTable table, AceDbType type)
         {
-            if (table == null || type != AceDbType.CATALOG)
-                return AceTableType.UNKNOWN;
-
-            if (CatCompTableValidator.isThisType(table))
-                return AceTableType.CAT_COMPONENT;
-            if (CatPinlistTableValidator.isThisType(table))
-                return AceTableType.CAT_PIN_LIST;
-            if (CatFamilyDescTableValidator.isThisType(table))
-                return AceTableType.CAT_FAMILY_DESC;
-            if (CatListBoxDefTableValidator.isThisType(table))
-                return AceTableType.CAT_LIST_BOX_DEF;
-            if (CatTermPropsTableValidator.isThisType(table))
-                return AceTableType.CAT_TERM_PROPS;
-            if (CatXRefGraphicsTableValidator.isThisType(table))
-                return AceTableType.CAT_XREF_GRAPHICS;
-            if (CatConductorTableValidator.isThisType(table))
-                return AceTableType.CAT_CABLE_WIRE_CONDUCTOR_LIST;
-            if (CatVersionTableValidator.isThisType(table))
-                return AceTableType.CAT_VERSION;
-
-            return AceTableType.UNKNOWN;
+            return SQLTableValidator.DetectTableType(table, type);
         }
 
         /// <summary>Adds one more template table the validated tables may match.</summary>
@@ -55,7 +36,7 @@ namespace Autodesk.Electrical.Database
         /// A table is valid when it holds every column of one of the standards at the same
         /// position and of the same type. Otherwise the differences from the closest standard go to the log.
         ///</summary>
-        public virtual bool validate(DataTable table, ValidationLog log)
+        public bool validate(DataTable table, ValidationLog log)
         {
             if (table == null)
                 return false;
@@ -100,13 +81,6 @@ namespace Autodesk.Electrical.Database
         public static bool isFieldLongType(DataColumnCollection cols, int index)
         {
             return cols[index].DataType == typeof(Int32);
-        }
-
-        /// <summary>The table has the name, at least colNum columns, and an Int32 at longCol.</summary>
-        protected static bool isNamedType(DataTable table, string tableName, int colNum, int longCol)
-        {
-            return string.Compare(table.TableName, tableName, StringComparison.OrdinalIgnoreCase) == 0
-                && table.Columns.Count >= colNum && isFieldLongType(table.Columns, longCol);
         }
 
         /// <summary>
