@@ -49,7 +49,7 @@ namespace AceDataStore.Tests
             ProjectDataManager.ConnectionContext = "MDB FOLDER=" + folder;
             IProjectDataAPI data = ProjectDataManager.Create("demo.wdp");
             Assert.True(data.VerifyDataStructure());
-            TestScript.Run(Path.Combine(folder, "DEMO.mdb"), "DROP TABLE WNUM;");
+            TestDb.Run(Path.Combine(folder, "DEMO.mdb"), "DROP TABLE WNUM;");
             Assert.True(data.VerifyDataStructure());                        // makes the missing table again
             Assert.True(data.setDrawingIndex(SchId, 1));
             Assert.True(data.addObject(SchId, Row((P.WireNo.kWireNo, "101"), (P.WireNo.kHDL, "h=8A0"))));
@@ -134,7 +134,7 @@ namespace AceDataStore.Tests
             Assert.Empty(data.getRelatedComponentOccs(OccType.Destination, new OccID(Sch, "h=7A0"), false));
 
             // The wire connections come from the from-to update, which the API does not write: a script puts one in.
-            TestScript.Run(Path.Combine(folder, "WIRES.mdb"), "project_wires.sql");
+            TestDb.Run(Path.Combine(folder, "WIRES.mdb"), "project_wires.sql");
             // Without the cache the drawing names are read by query.
             Assert.True(ProjectDataManager.Remove("WIRES"));
             data = ProjectDataManager.Create("WIRES", false);

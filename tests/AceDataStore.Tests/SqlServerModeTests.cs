@@ -11,7 +11,7 @@ namespace AceDataStore.Tests
         internal static string SqlDb(string script)
         {
             string path = TestDb.Create(script);
-            TestScript.Run(path, "sql_datamodel.sql");
+            TestDb.Run(path, "sql_datamodel.sql");
             return "Data Source=" + path;
         }
 

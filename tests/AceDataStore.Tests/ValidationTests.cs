@@ -15,7 +15,9 @@ namespace AceDataStore.Tests
             Assert.True(validator.validate(new AccessDbCatalogStore(TestDb.Create("catalog.sql"))));  // _PINLIST_AB is a pin list
             Assert.Empty(validator.ValidationCodex);
 
-            Assert.False(validator.validate(new AccessDbCatalogStore(TestDb.Create("catalog_changed.sql"))));
+            string changed = TestDb.Create("catalog.sql");                  // CR loses DESCRIPTION, NOTES has no known layout
+            TestDb.Run(changed, "ALTER TABLE CR RENAME COLUMN DESCRIPTION TO DESCR; CREATE TABLE NOTES (NOTE TEXT);");
+            Assert.False(validator.validate(new AccessDbCatalogStore(changed)));
             Assert.Equal(new[] { "CR: [CR] lacks the column [DESCRIPTION]", "NOTES: [NOTES]'s table schema is unknown" },
                          validator.ValidationCodex.SelectMany(l => l.Messages.Select(m => l.TableName + ": " + m)).OrderBy(s => s));
         }

@@ -43,11 +43,6 @@ namespace Autodesk.Electrical.Database
             }
         }
 
-        ~DataStore()
-        {
-            Dispose(false);
-        }
-
         #endregion
 
         #region Properties
