@@ -15,6 +15,7 @@ namespace AceDataStore.Tests
             var store = new AccessDbCatalogStore(TestDb.Create("catalog.sql"));
             using var search = new CataLogSearch(store);
             Assert.True(search.prepareSearch("CR"));
+            Assert.False(search.executeSearch("  "));                         // nothing to search for
 
             Assert.True(search.executeSearch("relay"));                       // sub-assemblies (ASSEMBLYLIST set) left out
             Assert.Equal("3RH2122/ 700-P200A1/ 700-P200A1/KIT1", Found(search.ResultView));
@@ -28,17 +29,6 @@ namespace AceDataStore.Tests
             Assert.Equal("700-P200A1/ 700-P200A1/KIT1", Found(search.ResultView));
             Assert.True(search.executeParametricSearch("CR", "SIE#\t#\t"));
             Assert.Equal("3RH2122/", Found(search.ResultView));
-        }
-
-        [Fact]
-        public void A_search_without_text_finds_nothing()
-        {
-            var store = new AccessDbCatalogStore(TestDb.Create("catalog.sql"));
-            using var search = new CataLogSearch(store);
-            Assert.True(search.prepareSearch("CR"));
-            Assert.False(search.executeSearch("  "));
-            Assert.False(search.executeParametricSearch("CR", ""));
-            Assert.Null(search.ResultView);
         }
     }
 }

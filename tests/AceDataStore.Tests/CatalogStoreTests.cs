@@ -24,10 +24,9 @@ namespace AceDataStore.Tests
             Assert.True(store.getComponentCategoryNames(ref descs));                // the first call made MISC_CAT
             Assert.Equal(new[] { "CR=Control relays", "MISC_CAT=Miscellaneous" }, descs.Select(d => d.Key + "=" + d.Value).OrderBy(s => s));
 
-            DataTable entry = store.getCatalogEntry("CR", Id("ab", "700-p200a1"));
-            Assert.Equal("Relay, 24VDC", entry.Rows.Cast<DataRow>().Single()["DESCRIPTION"]);
-            DataTable entries = store.getCatalogEntries("CR", new[] { Id("AB", "700-P200A1", "kit1"), Id("SIE", "3RH2122"), Id("XX", "NONE") });
-            Assert.Equal(new[] { "Contactor relay", "Relay with auxiliary contact" }, entries.Rows.Cast<DataRow>().Select(r => (string)r["DESCRIPTION"]).OrderBy(s => s));
+            DataTable entries = store.getCatalogEntries("CR", new[] { Id("ab", "700-p200a1"), Id("AB", "700-P200A1", "kit1"), Id("SIE", "3RH2122"), Id("XX", "NONE") });
+            Assert.Equal(new[] { "Contactor relay", "Relay with auxiliary contact", "Relay, 24VDC" }, entries.Rows.Cast<DataRow>().Select(r => (string)r["DESCRIPTION"]).OrderBy(s => s, StringComparer.Ordinal));
+            Assert.Null(store.getCatalogEntry("NO_SUCH_CAT", Id("AB", "700-P200A1")));
             Assert.Equal(new[] { "AB 195-FA20 AUX20" }, store.getSubAssemblies(Id("AB", "700-P200A1", "KIT1"), "CR").Select(i => $"{i.Manufacturer} {i.CatalogNumber} {i.AssemblyCode}"));
             Assert.Equal(4, store.getCatalogRecordCount("CR"));
 
@@ -47,25 +46,18 @@ namespace AceDataStore.Tests
             relay.EndEdit();
             DataRowView added = edit.AddNew();
             added["CATALOG"] = "700-P400A1";
-            added["MANUFACTURER"] = "AB";
+            added["MANUFACTURER"] = "SIE";                                  // its pin list goes to a copy of the template
             added["COILPINS"] = "A1,A2";
             added.EndEdit();
             Assert.True(store.acceptEditChanges());
             Assert.Equal("Relay, 24VDC, 2 CO", store.getCatalogEntry("CR", Id("AB", "700-P200A1")).Rows[0]["DESCRIPTION"]);
-            Assert.Equal(1, store.getCatalogEntry("CR", Id("AB", "700-P400A1")).Rows.Count);
-            Assert.Equal("A1,A2", store.queryCatalogEntries("SELECT [COILPINS] FROM [_PINLIST_AB] WHERE [CATALOG]='700-P400A1';").Rows[0][0]);
+            Assert.Equal(1, store.getCatalogEntry("CR", Id("SIE", "700-P400A1")).Rows.Count);
+            Assert.Equal("A1,A2", store.queryCatalogEntries("SELECT [COILPINS] FROM [_PINLIST_SIE] WHERE [CATALOG]='700-P400A1';").Rows[0][0]);
 
             Assert.True(store.createNewCatTable("NEW_CAT"));
             Assert.Contains("NEW_CAT", store.getCategoryNames());
             Assert.Equal(0, store.getCatalogRecordCount("NEW_CAT"));
             store.disconnect();
-        }
-
-        [Fact]
-        public void Entries_of_a_category_that_does_not_exist_are_null()
-        {
-            var store = new AccessDbCatalogStore(TestDb.Create("catalog.sql"));
-            Assert.Null(store.getCatalogEntry("NO_SUCH_CAT", Id("AB", "700-P200A1")));
         }
     }
 }

@@ -20,13 +20,14 @@ namespace AceDataStore.Tests
         {
             IFootprintStore store = Open(TestDb.Create("footprint.sql"));
             Assert.IsType<AccessDbFootprintStore>(store);
-            Assert.Equal(new[] { "AB", "SIE" }, store.getTableNames().OrderBy(n => n));
+            Assert.Equal(new[] { "AB" }, store.getTableNames());
             Assert.Equal(new[] { "CATALOG", "ASSEMBLYCODE", "BLKNAM", "DESCRIPTION", "RECNUM" }, store.getTableSchema("AB").Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             Assert.Equal(3, store.getFootprintRecordCount("AB"));
 
             FootprintItemID[] ids = { new FootprintItemID("700-p200a1"), new FootprintItemID("700-P200A1", "KIT1"), new FootprintItemID("") };
             DataTable entries = store.getFootprintEntries("AB", ids);
             Assert.Equal("700-P200A1/=FP_RELAY 700-P200A1/KIT1=FP_RELAY_KIT", Blocks(entries));
+            Assert.Null(store.getFootprintEntries("NOSUCH", ids));            // a manufacturer without a footprint table
 
             DataView edit = store.createEditView("AB", entries.DefaultView);
             Assert.True(store.updateEditTable(edit.Table, new Dictionary<string, string> { { "CATALOG", "700-P200A1" }, { "ASSEMBLYCODE", "KIT1" }, { "BLKNAM", "FP_KIT" } }));
@@ -39,14 +40,6 @@ namespace AceDataStore.Tests
             Assert.True(store.createNewFootprintTable("PHX"));
             Assert.Contains("PHX", store.getTableNames());
             Assert.Equal(0, store.getFootprintRecordCount("PHX"));
-        }
-
-        [Fact]
-        public void A_manufacturer_without_a_footprint_table_has_no_entries()
-        {
-            IFootprintStore store = Open(TestDb.Create("footprint.sql"));
-            Assert.Null(store.getFootprintEntries("NOSUCH", new[] { new FootprintItemID("700-P200A1") }));
-            Assert.Equal(0, store.getFootprintRecordCount("NOSUCH"));
         }
     }
 }

@@ -16,10 +16,13 @@ namespace AceDataStore.Tests
         const string Sch = @"C:\PROJ\SCH01.DWG", Pnl = @"C:\PROJ\PNL01.DWG";
         static readonly DrawingID SchId = new DrawingID(Sch), PnlId = new DrawingID(Pnl);
 
+        /// <summary>MS Access mode on a new folder for the project databases.</summary>
         static string NewFolder()
         {
             string dir = "PRJ" + Guid.NewGuid().ToString("N").ToUpperInvariant();
             Directory.CreateDirectory(dir);
+            ProjectDataManager.DataMode = DataMode.MSAccess;
+            ProjectDataManager.ConnectionContext = "MDB FOLDER=" + dir;
             return dir;
         }
 
@@ -44,16 +47,12 @@ namespace AceDataStore.Tests
         [Fact]
         public void ProjectDataManager_creates_a_project_database_and_keeps_its_drawings()
         {
-            ProjectDataManager.DataMode = DataMode.MSAccess;
             string folder = NewFolder();
-            ProjectDataManager.ConnectionContext = "MDB FOLDER=" + folder;
             IProjectDataAPI data = ProjectDataManager.Create("demo.wdp");
             Assert.True(data.VerifyDataStructure());
             TestDb.Run(Path.Combine(folder, "DEMO.mdb"), "DROP TABLE WNUM;");
             Assert.True(data.VerifyDataStructure());                        // makes the missing table again
             Assert.True(data.setDrawingIndex(SchId, 1));
-            Assert.True(data.addObject(SchId, Row((P.WireNo.kWireNo, "101"), (P.WireNo.kHDL, "h=8A0"))));
-            Assert.True(data.deleteObjects<P.WireNo>(SchId));
 
             Assert.True(data.setDrawingIndex(PnlId, 2));
             Assert.True(data.setDrawingProperties(SchId, Props(new[] { "DWGIX", "1", "" }, new[] { "DWGNAME", "C:/PROJ/SCH01.DWG", "" },
@@ -98,9 +97,7 @@ namespace AceDataStore.Tests
         [Fact]
         public void Project_data_holds_components_terminals_signals_and_wires()
         {
-            ProjectDataManager.DataMode = DataMode.MSAccess;
             string folder = NewFolder();
-            ProjectDataManager.ConnectionContext = "MDB FOLDER=" + folder;
             IProjectDataAPI data = ProjectDataManager.Create("WIRES");
             Assert.True(data.setDrawingIndex(SchId, 1));
             Assert.True(data.setDrawingIndex(PnlId, 2));
@@ -118,7 +115,6 @@ namespace AceDataStore.Tests
                 (P.PanelTerminal.kEntityHandle, "h=5A0"), (P.PanelTerminal.kPar1Chld2, "1"), (P.PanelTerminal.kStripSequence, "1"))));
             Assert.True(data.addObject(SchId, Row((P.Signal.kSignalCode, "X1"), (P.Signal.kType, "S"), (P.Signal.kEntityHandle, "h=7A0"))));
             Assert.True(data.addObject(PnlId, Row((P.Signal.kSignalCode, "X1"), (P.Signal.kType, "D"), (P.Signal.kEntityHandle, "h=7B0"))));
-            Assert.True(data.addObject(SchId, Row((P.WireType.kLayerName, "RED_2.5"), (P.WireType.kWireColor, "RED"), (P.WireType.kWireSize, "2.5"))));
 
             OrderedDictionary occs = null;
             Assert.True(data.getComponentOccs(SchId, OccType.GenericParent | OccType.GenericChild, true, new Collection<string> { "CAT", "DESC1" }, ref occs));

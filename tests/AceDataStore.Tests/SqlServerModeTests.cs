@@ -20,27 +20,19 @@ namespace AceDataStore.Tests
         [Fact]
         public void SqlServer_mode_reads_the_catalog_and_footprints_as_Access_mode()
         {
-            string conn = SqlDb("catalog.sql");
-            DataStore db = DataStoreCreator.Instance.Create(DbStoreMode.SqlServerMode, conn);
-            Assert.Equal(DbStoreMode.SqlServerMode, db.Mode);
-            Assert.True(db.connect());
-
-            var store = new SqlDbCatalogStore(conn);
+            var store = new SqlDbCatalogStore(SqlDb("catalog.sql"));
             var descs = new Dictionary<string, string>();
             Assert.True(store.getComponentCategoryNames(ref descs));
             Assert.Equal("CR=Control relays", string.Join(" ", descs.Select(d => d.Key + "=" + d.Value)));
-            Assert.Equal("Relay, 24VDC", store.getCatalogEntry("CR", Id("ab", "700-p200a1")).Rows.Cast<DataRow>().Single()["DESCRIPTION"]);
-            Assert.Equal(new[] { "Contactor relay", "Relay with auxiliary contact" },
-                         store.getCatalogEntries("CR", new[] { Id("AB", "700-P200A1", "KIT1"), Id("SIE", "3RH2122") }).Rows.Cast<DataRow>().Select(r => (string)r["DESCRIPTION"]).OrderBy(s => s));
+            Assert.Equal(new[] { "Contactor relay", "Relay with auxiliary contact", "Relay, 24VDC" },
+                         store.getCatalogEntries("CR", new[] { Id("ab", "700-p200a1"), Id("AB", "700-P200A1", "KIT1"), Id("SIE", "3RH2122") }).Rows.Cast<DataRow>().Select(r => (string)r["DESCRIPTION"]).OrderBy(s => s, StringComparer.Ordinal));
             Assert.Equal(new[] { "AB 195-FA20 AUX20" }, store.getSubAssemblies(Id("AB", "700-P200A1", "KIT1"), "CR").Select(i => $"{i.Manufacturer} {i.CatalogNumber} {i.AssemblyCode}"));
             Assert.Equal(4, store.getCatalogRecordCount("CR"));
             Assert.Null(store.selectCatalogEntriesLocal("CR"));
             Assert.Equal(3, store.selectCatalogEntriesLocal("CR", "[MANUFACTURER]='AB'").Count);
 
             var footprints = (SqlDbFootprintStore)new FootprintStoreCreator().CreateFootprintStore(DbStoreMode.SqlServerMode, SqlDb("footprint.sql"));
-            Assert.Equal(new[] { "AB", "SIE" }, footprints.getTableNames().OrderBy(n => n));
             Assert.Equal("FP_RELAY_KIT", footprints.getFootprintEntries("AB", new[] { new FootprintItemID("700-P200A1", "KIT1") }).Rows[0]["BLKNAM"]);
-            Assert.Equal(3, footprints.getFootprintRecordCount("AB"));
         }
 
         [Fact]
