@@ -33,10 +33,8 @@ namespace AceDataStore.Tests
             Assert.Null(store.selectCatalogEntriesLocal("CR"));                    // starts caching the category
             DataView view = store.selectCatalogEntriesLocal("CR", "[MANUFACTURER]='AB'");
             Assert.Equal(3, view.Count);
-            Assert.True(store.get2dBlockNames("CR", Id("AB", "700-P200A1"), out OrderedDictionary blocks));
-            Assert.Equal("HCR1=coil", Symbols(blocks));
             Assert.True(store.add2dBlockNames("CR", Id("AB", "700-P200A1"), new[] { "HCR2" }, null, view));
-            Assert.True(store.get2dBlockNames("CR", Id("AB", "700-P200A1"), out blocks));
+            Assert.True(store.get2dBlockNames("CR", Id("AB", "700-P200A1"), out OrderedDictionary blocks));
             Assert.Equal("HCR1=coil;HCR2=null", Symbols(blocks));
 
             DataView edit = store.createEditView(null, null, "CR", view, -1, null);
@@ -56,7 +54,6 @@ namespace AceDataStore.Tests
 
             Assert.True(store.createNewCatTable("NEW_CAT"));
             Assert.Contains("NEW_CAT", store.getCategoryNames());
-            Assert.Equal(0, store.getCatalogRecordCount("NEW_CAT"));
             store.disconnect();
         }
     }

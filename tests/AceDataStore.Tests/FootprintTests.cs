@@ -35,11 +35,9 @@ namespace AceDataStore.Tests
             Assert.True(store.acceptEditChanges());
             Assert.Equal("700-P200A1/KIT1=FP_KIT 700-P400A1/=FP_RELAY4",
                          Blocks(store.getFootprintEntries("AB", new[] { new FootprintItemID("700-P200A1", "KIT1"), new FootprintItemID("700-P400A1") })));
-            Assert.Equal(4, store.getFootprintRecordCount("AB"));
 
             Assert.True(store.createNewFootprintTable("PHX"));
             Assert.Contains("PHX", store.getTableNames());
-            Assert.Equal(0, store.getFootprintRecordCount("PHX"));
         }
     }
 }

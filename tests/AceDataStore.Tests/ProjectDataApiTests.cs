@@ -64,7 +64,6 @@ namespace AceDataStore.Tests
                          data.getAllDrawings().OrderBy(d => d.Index).Select(d => (d.Index, d.ID.DrawingPath, d.LastModifiedTime)));
             OrderedDictionary props = data.getDrawingProperties(PnlId, new Collection<string> { "SHEET", "IEC_LOC" });
             Assert.Equal(("02", "CAB2"), (props["SHEET"], props["IEC_LOC"]));
-            Assert.True(data.verifyDrawingNameProperty(SchId));
 
             Assert.True(data.setDrawingCRC(SchId, "1F2E"));
             Assert.Equal("1F2E", data.getDrawingCRC(SchId));

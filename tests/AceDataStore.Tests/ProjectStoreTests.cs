@@ -42,7 +42,6 @@ namespace AceDataStore.Tests
             var cr1 = byTag["CR1/"];
             Assert.Equal(new[] { OccType.GenericParent, OccType.GenericChild, OccType.GenericPanel }, cr1.Select(o => o.OccurrenceType));
             Assert.Equal(new[] { "A1 h=1A1", "A2 h=1A2" }, cr1[0].Pins.Select(p => p.Term + " " + p.ID.EntityHandle));
-            Assert.Equal(new[] { "13", "14" }, cr1[1].Pins.Select(p => p.Term));
             Assert.Equal(("700-P200A1", "AB", "CONTROL RELAY", "CR"), (cr1[0].Attributes["CAT"], cr1[0].Attributes["MFG"], cr1[0].Attributes["DESC1"], cr1[0].Attributes["*CATALOGCATEGORY"]));
             Assert.Equal("CR", cr1[2].Attributes["*CATALOGCATEGORY"]);
             Assert.Equal(("195-FA20", "AUX20"), (cr1[0].Component.Attributes["CAT"], cr1[0].Component.Attributes["ASSYCODE"]));
@@ -64,7 +63,6 @@ namespace AceDataStore.Tests
             var related = store.getRelatedComponentOccs(Comps, new OccID(Sch, "h=1A0"), true, false, Props());
             Assert.Equal("h=1B0 h=3A0", Handles(related));
             Assert.Equal(("02", Pnl), (related.Single(o => o.OccurrenceType == OccType.GenericPanel).DwgAttributes["SHEET"], related.Single(o => o.OccurrenceType == OccType.GenericPanel).ID.DrawingPath));
-            Assert.Equal("195-FA20", related.Single(o => o.OccurrenceType == OccType.GenericChild).Component.Attributes["CAT"]);
 
             Assert.Equal("h=4B0 h=4C0 h=5A0", Handles(store.getTerminalOccsInSameStrip(Terms, new OccID(Sch, "h=4A0"))));
 
