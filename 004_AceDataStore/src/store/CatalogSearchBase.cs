@@ -53,7 +53,7 @@ namespace Autodesk.Electrical.Database
         }
 
         /// <summary>
-        /// (col1 LIKE '%word%' OR col2 LIKE ...) over the text columns; the manufacturer column (1)
+        /// (col1 LIKE '%word%' OR col2 LIKE ...) over the searched columns; the manufacturer column (1)
         /// is matched through the known manufacturers that contain the word, when they are given.
         /// </summary>
         private string getWordCondition(string word, int[] cols, string[] attribNames, List<string> mfgs)
@@ -61,12 +61,9 @@ namespace Autodesk.Electrical.Database
             if (string.IsNullOrEmpty(word))
                 return null;
 
-            DataTable cached = getCachedTable();
             List<string> conds = new List<string>();
             foreach (int col in cols)
             {
-                if (col >= attribNames.Length || (cached != null && col < cached.Columns.Count && cached.Columns[col].DataType != typeof(string)))
-                    continue;
                 if (col == 1 && mfgs != null)
                 {
                     List<string> matches = mfgs.Where(m => m.IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
