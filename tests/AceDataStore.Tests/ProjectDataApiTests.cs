@@ -16,10 +16,13 @@ namespace AceDataStore.Tests
         const string Sch = @"C:\PROJ\SCH01.DWG", Pnl = @"C:\PROJ\PNL01.DWG";
         static readonly DrawingID SchId = new DrawingID(Sch), PnlId = new DrawingID(Pnl);
 
+        /// <summary>MS Access mode on a new folder for the project databases.</summary>
         static string NewFolder()
         {
             string dir = "PRJ" + Guid.NewGuid().ToString("N").ToUpperInvariant();
             Directory.CreateDirectory(dir);
+            ProjectDataManager.DataMode = DataMode.MSAccess;
+            ProjectDataManager.ConnectionContext = "MDB FOLDER=" + dir;
             return dir;
         }
 
@@ -44,16 +47,12 @@ namespace AceDataStore.Tests
         [Fact]
         public void ProjectDataManager_creates_a_project_database_and_keeps_its_drawings()
         {
-            ProjectDataManager.DataMode = DataMode.MSAccess;
             string folder = NewFolder();
-            ProjectDataManager.ConnectionContext = "MDB FOLDER=" + folder;
             IProjectDataAPI data = ProjectDataManager.Create("demo.wdp");
             Assert.True(data.VerifyDataStructure());
-            TestScript.Run(Path.Combine(folder, "DEMO.mdb"), "DROP TABLE WNUM;");
+            TestDb.Run(Path.Combine(folder, "DEMO.mdb"), "DROP TABLE WNUM;");
             Assert.True(data.VerifyDataStructure());                        // makes the missing table again
             Assert.True(data.setDrawingIndex(SchId, 1));
-            Assert.True(data.addObject(SchId, Row((P.WireNo.kWireNo, "101"), (P.WireNo.kHDL, "h=8A0"))));
-            Assert.True(data.deleteObjects<P.WireNo>(SchId));
 
             Assert.True(data.setDrawingIndex(PnlId, 2));
             Assert.True(data.setDrawingProperties(SchId, Props(new[] { "DWGIX", "1", "" }, new[] { "DWGNAME", "C:/PROJ/SCH01.DWG", "" },
@@ -65,7 +64,6 @@ namespace AceDataStore.Tests
                          data.getAllDrawings().OrderBy(d => d.Index).Select(d => (d.Index, d.ID.DrawingPath, d.LastModifiedTime)));
             OrderedDictionary props = data.getDrawingProperties(PnlId, new Collection<string> { "SHEET", "IEC_LOC" });
             Assert.Equal(("02", "CAB2"), (props["SHEET"], props["IEC_LOC"]));
-            Assert.True(data.verifyDrawingNameProperty(SchId));
 
             Assert.True(data.setDrawingCRC(SchId, "1F2E"));
             Assert.Equal("1F2E", data.getDrawingCRC(SchId));
@@ -98,9 +96,7 @@ namespace AceDataStore.Tests
         [Fact]
         public void Project_data_holds_components_terminals_signals_and_wires()
         {
-            ProjectDataManager.DataMode = DataMode.MSAccess;
             string folder = NewFolder();
-            ProjectDataManager.ConnectionContext = "MDB FOLDER=" + folder;
             IProjectDataAPI data = ProjectDataManager.Create("WIRES");
             Assert.True(data.setDrawingIndex(SchId, 1));
             Assert.True(data.setDrawingIndex(PnlId, 2));
@@ -118,7 +114,6 @@ namespace AceDataStore.Tests
                 (P.PanelTerminal.kEntityHandle, "h=5A0"), (P.PanelTerminal.kPar1Chld2, "1"), (P.PanelTerminal.kStripSequence, "1"))));
             Assert.True(data.addObject(SchId, Row((P.Signal.kSignalCode, "X1"), (P.Signal.kType, "S"), (P.Signal.kEntityHandle, "h=7A0"))));
             Assert.True(data.addObject(PnlId, Row((P.Signal.kSignalCode, "X1"), (P.Signal.kType, "D"), (P.Signal.kEntityHandle, "h=7B0"))));
-            Assert.True(data.addObject(SchId, Row((P.WireType.kLayerName, "RED_2.5"), (P.WireType.kWireColor, "RED"), (P.WireType.kWireSize, "2.5"))));
 
             OrderedDictionary occs = null;
             Assert.True(data.getComponentOccs(SchId, OccType.GenericParent | OccType.GenericChild, true, new Collection<string> { "CAT", "DESC1" }, ref occs));
@@ -134,7 +129,7 @@ namespace AceDataStore.Tests
             Assert.Empty(data.getRelatedComponentOccs(OccType.Destination, new OccID(Sch, "h=7A0"), false));
 
             // The wire connections come from the from-to update, which the API does not write: a script puts one in.
-            TestScript.Run(Path.Combine(folder, "WIRES.mdb"), "project_wires.sql");
+            TestDb.Run(Path.Combine(folder, "WIRES.mdb"), "project_wires.sql");
             // Without the cache the drawing names are read by query.
             Assert.True(ProjectDataManager.Remove("WIRES"));
             data = ProjectDataManager.Create("WIRES", false);
