@@ -11,8 +11,7 @@ namespace Autodesk.ACE.Utilities
     /// </summary>
     public enum ImageFormatType
     {
-        Jpg,
-        Png
+        Jpg
     }
 
     /// <summary>
@@ -21,14 +20,14 @@ namespace Autodesk.ACE.Utilities
     public static class PreviewUtils
     {
         /// <summary>
-        /// Saves the preview of a DWG file, fitted into the size on the background color.
+        /// Saves the preview of a DWG file, fitted into the size on the background color, as a JPEG file.
         /// </summary>
         public static void SavePreviewImage(string dwgFile, string imageFile, System.Drawing.Size size, ImageFormatType format, System.Drawing.Color background)
         {
             BitmapSource preview = GetPreviewBitmapSource(dwgFile, size, background) as BitmapSource;
             if (preview == null)
                 return;
-            BitmapEncoder encoder = format == ImageFormatType.Png ? (BitmapEncoder)new PngBitmapEncoder() : new JpegBitmapEncoder();
+            BitmapEncoder encoder = new JpegBitmapEncoder();
             encoder.Frames.Add(BitmapFrame.Create(preview));
             using (FileStream stream = File.Create(imageFile))
                 encoder.Save(stream);

@@ -56,13 +56,12 @@ namespace Autodesk.Electrical.AceCatalogBrowser
 
         public RowInfo GetSelectedCatalogItem()
         {
-            return m_catalogControl == null ? null : m_catalogControl.SelectedRowInfo;
+            return m_catalogControl.SelectedRowInfo;
         }
 
         public void SetCatalogData(CatLkupData catalogData)
         {
-            if (m_catalogControl != null)
-                m_catalogControl.SetCatalogData(catalogData);
+            m_catalogControl.SetCatalogData(catalogData);
         }
 
         /// <summary>

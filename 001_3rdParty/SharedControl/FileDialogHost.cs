@@ -34,16 +34,10 @@ namespace Autodesk.Electrical.SharedControl
         }
 
         /// <summary>
-        /// The plain file dialog.
+        /// Asks for a file in the host's way.
         /// </summary>
         /// <param name="isLookupMode">the caller is a modal lookup window</param>
         /// <param name="win">the calling window</param>
-        protected virtual string BrowseFileInternal(string title, string filter, bool isLookupMode, Window win)
-        {
-            Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog();
-            dialog.Title = title;
-            dialog.Filter = filter;
-            return dialog.ShowDialog(win) == true ? dialog.FileName : null;
-        }
+        protected abstract string BrowseFileInternal(string title, string filter, bool isLookupMode, Window win);
     }
 }

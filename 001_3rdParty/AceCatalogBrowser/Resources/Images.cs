@@ -1,10 +1,2 @@
-namespace Autodesk.Electrical.AceCatalogBrowser.Resources
-{
-    /// <summary>
-    /// The embedded thumbnail images of the plug-in: "Autodesk.Electrical.AceCatalogBrowser.Resources.Images.*.jpg"
-    /// (the files beside this one; CatalogControl reads them by name).
-    /// </summary>
-    internal static class Images
-    {
-    }
-}
+// The namespace CatalogControl imports; the thumbnails beside this file are embedded under it (see the .csproj).
+namespace Autodesk.Electrical.AceCatalogBrowser.Resources { }
