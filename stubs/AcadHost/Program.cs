@@ -33,7 +33,7 @@ namespace AcadHost
                 {
                     if (typeof(IExtensionApplication).IsAssignableFrom(type) && !type.IsAbstract)
                         apps.Add((IExtensionApplication)Activator.CreateInstance(type));
-                    foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                    foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
                     {
                         CommandMethodAttribute command = method.GetCustomAttribute<CommandMethodAttribute>();
                         if (command != null)
@@ -132,8 +132,8 @@ namespace AcadHost
                 Console.WriteLine("Unknown command \"" + name + "\".");
                 return;
             }
-            object target = null;
-            if (!method.IsStatic && !_commandObjects.TryGetValue(method.DeclaringType, out target))
+            object target;
+            if (!_commandObjects.TryGetValue(method.DeclaringType, out target))
                 _commandObjects[method.DeclaringType] = target = Activator.CreateInstance(method.DeclaringType);
             AcadApp.DocumentManager.RunCommand(name, () => method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null));
         }

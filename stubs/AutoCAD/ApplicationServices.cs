@@ -82,8 +82,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
                 return new ResultBuffer(new TypedValue((int)LispDataType.Nil));
             }
             ResultBuffer functionArgs = values.Length > 1 ? new ResultBuffer(values.Skip(1).ToArray()) : null;
-            object target = function.IsStatic ? null : Activator.CreateInstance(function.DeclaringType, true);
-            return (ResultBuffer)function.Invoke(target, BindingFlags.DoNotWrapExceptions, null, new object[] { functionArgs }, null);
+            return (ResultBuffer)function.Invoke(null, BindingFlags.DoNotWrapExceptions, null, new object[] { functionArgs }, null);
         }
 
         private static MethodInfo FindLispFunction(string name)
@@ -95,7 +94,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
                     continue;
                 foreach (Type type in LoadableTypes(assembly))
                 {
-                    foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                    foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly))
                     {
                         LispFunctionAttribute attribute = method.GetCustomAttribute<LispFunctionAttribute>();
                         if (attribute != null && string.Equals(attribute.GlobalName, name, StringComparison.OrdinalIgnoreCase))

@@ -40,10 +40,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly List<TypedValue> _values = new List<TypedValue>();
 
-        public ResultBuffer()
-        {
-        }
-
         public ResultBuffer(params TypedValue[] values)
         {
             _values.AddRange(values);

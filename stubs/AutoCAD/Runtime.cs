@@ -14,7 +14,6 @@ namespace Autodesk.AutoCAD.Runtime
     [Flags]
     public enum CommandFlags
     {
-        Modal = 0,
         Transparent = 1,
         NoHistory = 2
     }
@@ -64,7 +63,6 @@ namespace Autodesk.AutoCAD.Runtime
 
     public enum ErrorStatus
     {
-        OK = 0,
         InvalidInput,
         FileNotFound
     }

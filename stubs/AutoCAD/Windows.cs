@@ -51,8 +51,6 @@ namespace Autodesk.AutoCAD.Windows
     /// </summary>
     public class PaletteSet
     {
-        private readonly List<KeyValuePair<string, object>> _visuals = new List<KeyValuePair<string, object>>();
-
         public PaletteSet(string name)
         {
         }
@@ -61,7 +59,6 @@ namespace Autodesk.AutoCAD.Windows
 
         public void AddVisual(string name, object visual)
         {
-            _visuals.Add(new KeyValuePair<string, object>(name, visual));
         }
     }
 }
