@@ -284,7 +284,7 @@ namespace System.Data.OleDb
         static string unquote(string name) => name.Length > 1 && "[\"`".Contains(name[0]) ? name[1..^1] : name;
 
         /// <summary>
-        /// Column types of CREATE TABLE: AUTOINCREMENT, COUNTER and INT IDENTITY(..) become the AutoNumber key
+        /// Column types of CREATE TABLE: AUTOINCREMENT and INT IDENTITY(..) become the AutoNumber key
         /// (a table-level PRIMARY KEY constraint then goes), MEMO and nvarchar(max) plain TEXT, and every text column
         /// compares without case, as in Jet and SQL Server.
         /// </summary>
@@ -321,25 +321,25 @@ namespace System.Data.OleDb
             int end = type, args = next(def, type);
             if (at(def, args).IsPunct("("))
                 end = closing(def, args + 1);
-            if (kind is "INT" or "INTEGER" or "LONG" && at(def, next(def, end)).Is("IDENTITY"))
+            if (kind == "INT" && at(def, next(def, end)).Is("IDENTITY"))
             {
                 end = next(def, end);
                 if (at(def, next(def, end)).IsPunct("("))
                     end = closing(def, next(def, end) + 1);
-                kind = "COUNTER";
+                kind = "AUTOINCREMENT";
             }
             string replacement;
-            if (kind is "COUNTER" or "AUTOINCREMENT")
+            if (kind == "AUTOINCREMENT")
                 replacement = "INTEGER PRIMARY KEY AUTOINCREMENT";
-            else if (kind is "MEMO" or "LONGTEXT" or "NTEXT" || (end > type && join(def.GetRange(type, end - type + 1)).Contains("max", StringComparison.OrdinalIgnoreCase)))
+            else if (kind == "MEMO" || (end > type && join(def.GetRange(type, end - type + 1)).Contains("max", StringComparison.OrdinalIgnoreCase)))
                 replacement = "TEXT COLLATE NOCASE";
-            else if (kind is "TEXT" or "CHAR" or "VARCHAR" or "NCHAR" or "NVARCHAR" && !def.Any(x => x.Is("COLLATE")))
+            else if (kind is "TEXT" or "NVARCHAR")
                 replacement = join(def.GetRange(type, end - type + 1)) + " COLLATE NOCASE";
             else
                 return false;
             def.RemoveRange(type, Math.Min(end, def.Count - 1) - type + 1);
             def.Insert(type, new Tok(Tk.Word, replacement));
-            if (!(kind is "COUNTER" or "AUTOINCREMENT"))
+            if (kind != "AUTOINCREMENT")
                 return false;
             int key = def.FindIndex(type + 1, x => x.Is("PRIMARY"));
             if (key > 0) // the column's own [CONSTRAINT name] PRIMARY KEY: the replacement says it already
@@ -374,12 +374,10 @@ namespace System.Data.OleDb
         internal static Type fieldType(string declared, Type sqliteType)
         {
             string d = declared.ToUpperInvariant();
-            if (d.Contains("INT") || d is "LONG" or "COUNTER" or "AUTOINCREMENT")
+            if (d.Contains("INT"))
                 return typeof(int);
-            if (d.Contains("CHAR") || d.Contains("TEXT") || d.Contains("CLOB") || d == "MEMO")
+            if (d.Contains("CHAR") || d.Contains("TEXT"))
                 return typeof(string);
-            if (d.Contains("REAL") || d.Contains("FLOA") || d.Contains("DOUB"))
-                return typeof(double);
             return sqliteType == typeof(long) ? typeof(int) : sqliteType;
         }
 
@@ -444,20 +442,20 @@ namespace System.Data.OleDb
             {
                 "TABLES" => $"SELECT name, CASE type WHEN 'view' THEN 'VIEW' ELSE $type END FROM sqlite_master WHERE type IN ('table', 'view') AND {user} ORDER BY name",
                 "INDEXES" => $"SELECT tbl_name, name FROM sqlite_master WHERE type = 'index' AND {user} ORDER BY tbl_name, name",
-                "COLUMNS" => $"SELECT m.name, c.name, c.cid + 1, c.type FROM sqlite_master m JOIN pragma_table_info(m.name) c WHERE m.type = 'table' AND m.{user} ORDER BY m.name, c.cid",
+                "COLUMNS" => $"SELECT m.name, c.name, c.type FROM sqlite_master m JOIN pragma_table_info(m.name) c WHERE m.type = 'table' AND m.{user} ORDER BY m.name, c.cid",
                 _ => throw new ArgumentException($"The requested collection ({collection}) is not defined.")
             };
             string[] names = collection.ToUpperInvariant() switch
             {
                 "TABLES" => new[] { "TABLE_NAME", "TABLE_TYPE" },
                 "INDEXES" => new[] { "TABLE_NAME", "INDEX_NAME" },
-                _ => new[] { "TABLE_NAME", "COLUMN_NAME", "ORDINAL_POSITION", "CHARACTER_MAXIMUM_LENGTH" }
+                _ => new[] { "TABLE_NAME", "COLUMN_NAME", "CHARACTER_MAXIMUM_LENGTH" }
             };
             var dt = new DataTable(collection);
             dt.Columns.Add("TABLE_CATALOG");
             dt.Columns.Add("TABLE_SCHEMA");
             foreach (string name in names)
-                dt.Columns.Add(name, name.StartsWith("CHARACTER") || name.StartsWith("ORDINAL") ? typeof(long) : typeof(string));
+                dt.Columns.Add(name, name.StartsWith("CHARACTER") ? typeof(long) : typeof(string));
             var cmd = conn.CreateCommand();
             cmd.CommandText = sql;
             cmd.Parameters.AddWithValue("$type", tableType);
@@ -469,8 +467,8 @@ namespace System.Data.OleDb
                     row[0] = row[1] = DBNull.Value;
                     for (int i = 0; i < names.Length; i++)
                         row[i + 2] = r.GetValue(i);
-                    if (names.Length == 4)
-                        row[5] = (object)(long?)declaredSize(r.GetString(3)) ?? DBNull.Value;
+                    if (names.Length == 3)
+                        row[4] = (object)(long?)declaredSize(r.GetString(2)) ?? DBNull.Value;
                     bool match = true;
                     for (int i = 0; restrictions != null && i < restrictions.Length && i < row.Length; i++)
                         match &= restrictions[i] == null || string.Equals(row[i].ToString(), restrictions[i], StringComparison.OrdinalIgnoreCase);
