@@ -226,19 +226,15 @@ namespace Autodesk.Mechatronics.CommonCtrls
         /// Shows the items whose description holds the text, with their ancestors and all their
         /// descendants; an empty text shows everything. Ancestors of matches are expanded.
         /// </summary>
-        public void Search(string text)
-        {
-            ApplySearch(text);
-        }
-
-        private bool ApplySearch(string text)
+        /// <returns>true if the item is shown</returns>
+        public bool Search(string text)
         {
             bool isMatched = string.IsNullOrEmpty(text)
                 || (_cachedDescription != null && _cachedDescription.ToString().IndexOf(text, StringComparison.CurrentCultureIgnoreCase) >= 0);
             bool isChildMatched = false;
             foreach (BrowserTreeItemData child in _children)
             {
-                isChildMatched |= child.ApplySearch(isMatched ? null : text);
+                isChildMatched |= child.Search(isMatched ? null : text);
             }
             if (!string.IsNullOrEmpty(text) && isChildMatched)
             {
