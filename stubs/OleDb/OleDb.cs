@@ -104,8 +104,8 @@ namespace System.Data.OleDb
 
     public sealed class OleDbConnectionStringBuilder : DbConnectionStringBuilder
     {
-        public string Provider { get => this["Provider"] as string; set => this["Provider"] = value; }
-        public string DataSource { get => this["Data Source"] as string; set => this["Data Source"] = value; }
+        public string Provider { set => this["Provider"] = value; }
+        public string DataSource { set => this["Data Source"] = value; }
     }
 
     public sealed class OleDbError
