@@ -253,11 +253,11 @@ namespace Autodesk.Mechatronics.CommonCtrls
     }
 
     /// <summary>
-    /// Tree node of an installation; its children are LocationGroups.
+    /// Tree node of an installation or of a location; an empty name shows as undefined.
     /// </summary>
-    internal class InstallationGroup : BrowserTreeItemData
+    internal abstract class InstLocGroup : BrowserTreeItemData
     {
-        public InstallationGroup(string name)
+        protected InstLocGroup(string name)
         {
             Name = name;
         }
@@ -276,25 +276,24 @@ namespace Autodesk.Mechatronics.CommonCtrls
     }
 
     /// <summary>
+    /// Tree node of an installation; its children are LocationGroups.
+    /// </summary>
+    internal class InstallationGroup : InstLocGroup
+    {
+        public InstallationGroup(string name)
+            : base(name)
+        {
+        }
+    }
+
+    /// <summary>
     /// Tree node of a location within its installation (its Parent); its children are component items.
     /// </summary>
-    internal class LocationGroup : BrowserTreeItemData
+    internal class LocationGroup : InstLocGroup
     {
         public LocationGroup(string name)
+            : base(name)
         {
-            Name = name;
-        }
-
-        public string Name { get; private set; }
-
-        public override ItemDescription Description
-        {
-            get { return new ItemDescription(string.IsNullOrEmpty(Name) ? Util.UndefinedMarker : Name); }
-        }
-
-        public override string ContextMenuKey
-        {
-            get { return "InstLctMenu"; }
         }
     }
 }
