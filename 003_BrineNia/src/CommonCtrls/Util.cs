@@ -195,9 +195,7 @@ namespace Autodesk.Mechatronics.CommonCtrls
                 {
                     return found;
                 }
-                current = (current is Visual || current is System.Windows.Media.Media3D.Visual3D)
-                    ? VisualTreeHelper.GetParent(current)
-                    : LogicalTreeHelper.GetParent(current);
+                current = current is Visual ? VisualTreeHelper.GetParent(current) : LogicalTreeHelper.GetParent(current);
             }
             return null;
         }
