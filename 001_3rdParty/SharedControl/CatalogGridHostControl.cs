@@ -75,14 +75,10 @@ namespace Autodesk.Electrical.SharedControl
         }
 
         /// <summary>
-        /// Fills the environment; the base sets the host-neutral defaults.
+        /// Fills the environment from the host's active project.
         /// </summary>
         protected virtual void GetCatalogGridEnv(CatalogGridEnv cgEnv)
         {
-            cgEnv.ModeType = m_hostMode;
-            cgEnv.CatalogLookupData = m_catalogData;
-            cgEnv.DwgFileSearchMode = CatalogGridEnv.FileSearchMode.Search;
-            cgEnv.IsDisplay2DSymbols = true;
         }
 
         /// <summary>A symbol button was pressed.</summary>
