@@ -128,10 +128,6 @@ namespace Autodesk.Mechatronics.Core
 
         #endregion
 
-        protected Application()
-        {
-        }
-
         #region Events
 
         /// <summary>
@@ -555,10 +551,6 @@ namespace Autodesk.Mechatronics.Core
     /// </summary>
     public class ACEApplication : Application, IDisposable
     {
-        public ACEApplication()
-        {
-        }
-
         /// <summary>
         /// Closes the project
         /// </summary>

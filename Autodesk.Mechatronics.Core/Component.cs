@@ -484,10 +484,6 @@ namespace Autodesk.Mechatronics.Core
     /// <typeparam name="T">the kind of component wanted; a component of another kind reads as null</typeparam>
     public class ComponentAccessor<T> where T : Component
     {
-        public ComponentAccessor()
-        {
-        }
-
         /// <summary>
         /// Opens the components of the given id (an id with sub-ids opens their component)
         /// </summary>

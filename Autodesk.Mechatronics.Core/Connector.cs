@@ -71,6 +71,51 @@ namespace Autodesk.Mechatronics.Core
             return localComp != null && peerComp != null && design.GetLinkedComponent(localComp) == peerComp && localPin == peerPin;
         }
 
+        /// <summary>
+        /// Pairs each local wire with the first free peer wire that a rule accepts, trying the rules in turn;
+        /// paired gets the local index, the peer index and the index of the rule
+        /// </summary>
+        /// <returns>true; false when no design is given</returns>
+        internal static bool Pair<T>(Design design, Collection<T> localWires, Collection<T> peerWires, out Collection<int> unpairedLocal,
+                                     out Collection<int> unpairedPeer, Action<int, int, int> paired, params Func<T, T, bool>[] rules) where T : Connector
+        {
+            unpairedLocal = new Collection<int>();
+            unpairedPeer = new Collection<int>();
+            if (design == null)
+                return false;
+
+            int localCount = localWires == null ? 0 : localWires.Count;
+            int peerCount = peerWires == null ? 0 : peerWires.Count;
+            bool[] localUsed = new bool[localCount];
+            bool[] peerUsed = new bool[peerCount];
+            for (int rule = 0; rule < rules.Length; rule++)
+            {
+                for (int i = 0; i < localCount; i++)
+                {
+                    for (int j = 0; !localUsed[i] && j < peerCount; j++)
+                    {
+                        if (!peerUsed[j] && rules[rule](localWires[i], peerWires[j]))
+                        {
+                            localUsed[i] = peerUsed[j] = true;
+                            paired(i, j, rule);
+                        }
+                    }
+                }
+            }
+
+            for (int i = 0; i < localCount; i++)
+            {
+                if (!localUsed[i])
+                    unpairedLocal.Add(i);
+            }
+            for (int j = 0; j < peerCount; j++)
+            {
+                if (!peerUsed[j])
+                    unpairedPeer.Add(j);
+            }
+            return true;
+        }
+
         #endregion
 
         #region Public properties
@@ -206,56 +251,12 @@ namespace Autodesk.Mechatronics.Core
         public static bool PairWires(Design design, Collection<DirectedWire> localWires, Collection<DirectedWire> peerWires,
                                      out Collection<DirectedWirePair> pairs, out Collection<int> unpairedLocal, out Collection<int> unpairedPeer)
         {
-            pairs = new Collection<DirectedWirePair>();
-            unpairedLocal = new Collection<int>();
-            unpairedPeer = new Collection<int>();
-            if (design == null)
-                return false;
-
-            int localCount = localWires == null ? 0 : localWires.Count;
-            int peerCount = peerWires == null ? 0 : peerWires.Count;
-            int[] peerOfLocal = new int[localCount];
-            bool[] peerUsed = new bool[peerCount];
-            for (int i = 0; i < localCount; i++)
-                peerOfLocal[i] = -1;
-
-            // the other ends match
-            for (int i = 0; i < localCount; i++)
-            {
-                for (int j = 0; j < peerCount; j++)
-                {
-                    if (!peerUsed[j] && MatchingEnds(design, localWires[i].ToComponent, localWires[i].ToPin, peerWires[j].ToComponent, peerWires[j].ToPin))
-                    {
-                        peerOfLocal[i] = j;
-                        peerUsed[j] = true;
-                        pairs.Add(new DirectedWirePair(i, j, MatchingProperties(localWires[i], peerWires[j]), true));
-                        break;
-                    }
-                }
-            }
-
-            // the same wire number
-            for (int i = 0; i < localCount; i++)
-            {
-                for (int j = 0; peerOfLocal[i] < 0 && j < peerCount; j++)
-                {
-                    if (!peerUsed[j] && !string.IsNullOrEmpty(localWires[i].Name) && Component.Same(localWires[i].Name, peerWires[j].Name))
-                    {
-                        peerOfLocal[i] = j;
-                        peerUsed[j] = true;
-                        pairs.Add(new DirectedWirePair(i, j, MatchingProperties(localWires[i], peerWires[j]), false));
-                    }
-                }
-                if (peerOfLocal[i] < 0)
-                    unpairedLocal.Add(i);
-            }
-
-            for (int j = 0; j < peerCount; j++)
-            {
-                if (!peerUsed[j])
-                    unpairedPeer.Add(j);
-            }
-            return true;
+            Collection<DirectedWirePair> found = new Collection<DirectedWirePair>();
+            pairs = found;
+            return Pair(design, localWires, peerWires, out unpairedLocal, out unpairedPeer,
+                        (i, j, rule) => found.Add(new DirectedWirePair(i, j, MatchingProperties(localWires[i], peerWires[j]), rule == 0)),
+                        (local, peer) => MatchingEnds(design, local.ToComponent, local.ToPin, peer.ToComponent, peer.ToPin),
+                        (local, peer) => !string.IsNullOrEmpty(local.Name) && Component.Same(local.Name, peer.Name));
         }
     }
 
@@ -277,43 +278,14 @@ namespace Autodesk.Mechatronics.Core
         public static bool PairWires(Design design, Collection<UndirectedWire> localWires, Collection<UndirectedWire> peerWires,
                                      ref Collection<UndirectedWirePair> pairs, ref Collection<int> unpairedLocal, ref Collection<int> unpairedPeer)
         {
-            pairs = new Collection<UndirectedWirePair>();
-            unpairedLocal = new Collection<int>();
-            unpairedPeer = new Collection<int>();
-            if (design == null)
-                return false;
-
-            int localCount = localWires == null ? 0 : localWires.Count;
-            int peerCount = peerWires == null ? 0 : peerWires.Count;
-            bool[] peerUsed = new bool[peerCount];
-            for (int i = 0; i < localCount; i++)
-            {
-                UndirectedWire local = localWires[i];
-                int paired = -1;
-                for (int j = 0; paired < 0 && j < peerCount; j++)
-                {
-                    UndirectedWire peer = peerWires[j];
-                    bool sameWay = MatchingEnds(design, local.FromComponent, local.FromPin, peer.FromComponent, peer.FromPin)
-                                   && MatchingEnds(design, local.ToComponent, local.ToPin, peer.ToComponent, peer.ToPin);
-                    bool otherWay = MatchingEnds(design, local.FromComponent, local.FromPin, peer.ToComponent, peer.ToPin)
-                                    && MatchingEnds(design, local.ToComponent, local.ToPin, peer.FromComponent, peer.FromPin);
-                    if (!peerUsed[j] && (sameWay || otherWay))
-                    {
-                        paired = j;
-                        peerUsed[j] = true;
-                        pairs.Add(new UndirectedWirePair(i, j, MatchingProperties(local, peer)));
-                    }
-                }
-                if (paired < 0)
-                    unpairedLocal.Add(i);
-            }
-
-            for (int j = 0; j < peerCount; j++)
-            {
-                if (!peerUsed[j])
-                    unpairedPeer.Add(j);
-            }
-            return true;
+            Collection<UndirectedWirePair> found = new Collection<UndirectedWirePair>();
+            pairs = found;
+            return Pair(design, localWires, peerWires, out unpairedLocal, out unpairedPeer,
+                        (i, j, rule) => found.Add(new UndirectedWirePair(i, j, MatchingProperties(localWires[i], peerWires[j]))),
+                        (local, peer) => (MatchingEnds(design, local.FromComponent, local.FromPin, peer.FromComponent, peer.FromPin)
+                                          && MatchingEnds(design, local.ToComponent, local.ToPin, peer.ToComponent, peer.ToPin))
+                                         || (MatchingEnds(design, local.FromComponent, local.FromPin, peer.ToComponent, peer.ToPin)
+                                             && MatchingEnds(design, local.ToComponent, local.ToPin, peer.FromComponent, peer.FromPin)));
         }
     }
 

@@ -97,10 +97,6 @@ namespace Autodesk.Mechatronics.Core
         public const string RATING2 = "RATING2";
         public const string ISPANEL = "ISPANEL";
 
-        public ComponentData()
-        {
-        }
-
         /// <summary>
         /// The entity of the component's main occurrence
         /// </summary>
@@ -170,10 +166,6 @@ namespace Autodesk.Mechatronics.Core
         public const string LABEL = "LABEL";
         public const string INTERNALPINNAME = "INTERNALPINNAME";
         public const string EXTERNALPINNAME = "EXTERNALPINNAME";
-
-        public TerminalLevelData()
-        {
-        }
     }
 
     /// <summary>
@@ -181,9 +173,6 @@ namespace Autodesk.Mechatronics.Core
     /// </summary>
     public class ConnectorCompData : ComponentData
     {
-        public ConnectorCompData()
-        {
-        }
     }
 
     /// <summary>
@@ -191,9 +180,6 @@ namespace Autodesk.Mechatronics.Core
     /// </summary>
     public class CableData : ComponentData
     {
-        public CableData()
-        {
-        }
     }
 
     /// <summary>
@@ -205,10 +191,6 @@ namespace Autodesk.Mechatronics.Core
         public const string NAME = "NAME";
         public const string INSTALLATION = "INSTALLATION";
         public const string LOCATION = "LOCATION";
-
-        public DrawingData()
-        {
-        }
 
         public Collection<ComponentData> Comps { get; set; }
     }

@@ -2,3 +2,5 @@
 namespace Autodesk.Electrical.Database.Managed { }
 namespace Autodesk.Electrical.Commands { }
 namespace Autodesk.Electrical.Attributes { }
+namespace Autodesk.Mechatronics.Core.Commands { }
+namespace Autodesk.Mechatronics.UiCommon { }
