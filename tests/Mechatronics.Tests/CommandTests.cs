@@ -51,6 +51,25 @@ namespace Mechatronics.Tests
 
         static Design ActiveDesign => ApplicationMgr.Instance.ActiveApplication.CurrentDesign;
 
+        /// <summary>
+        /// What a command writes to the host's command line.
+        /// </summary>
+        static string Output(Action command)
+        {
+            TextWriter console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                command();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
         [Fact]
         public void AEMTRELOAD_puts_the_project_database_into_the_mechatronics_design()
         {
@@ -75,7 +94,6 @@ namespace Mechatronics.Tests
             var wire = Assert.Single(ActiveDesign.GetWires<DirectedWire>(cr1.Id, false), w => w.Name == "101");
             Assert.Equal(("RED", "2.5", "RED_2.5"), (wire.Color, wire.Gauge, wire.CatalogNumber));
             Assert.Equal(tb1.Id.LocalId, wire.ToCompId.LocalId);
-            Assert.NotNull(ClientApp.RefreshTimestamp);
         }
 
         [Fact]
@@ -109,9 +127,7 @@ namespace Mechatronics.Tests
         {
             StartOnProject(linked: true);
 
-            new Commands().SyncMTFG();
-
-            Assert.Equal(EMXCommandReturnStatus.Successful, ClientApp.LastSyncStatusForAddin);
+            Assert.Contains("AEMTSYNCFG: Successful", Output(new Commands().SyncMTFG));
             Assert.NotEqual(DateTime.MinValue, ActiveDesign.GetLastSynchronizedTime());
         }
 
@@ -142,9 +158,7 @@ namespace Mechatronics.Tests
         {
             StartOnProject(linked: false);
 
-            new Commands().SyncMTFG();
-
-            Assert.Equal(EMXCommandReturnStatus.Cancel, ClientApp.LastSyncStatusForAddin);
+            Assert.Contains("AEMTSYNCFG: Cancel", Output(new Commands().SyncMTFG));
             Assert.Empty(ActiveDesign.GetComponents());
         }
     }

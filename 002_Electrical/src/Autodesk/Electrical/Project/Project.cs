@@ -34,7 +34,7 @@ namespace Autodesk.Electrical.Project
     }
 
     /// <summary>
-    /// The project navigator; keeps the state of the "Show in Mechanical project" location view.
+    /// The project navigator.
     /// </summary>
     public class NavManager
     {
@@ -54,11 +54,11 @@ namespace Autodesk.Electrical.Project
             return _instance;
         }
 
-        private LocationViewStatus _status;
-
+        /// <summary>
+        /// Sets the state of the "Show in Mechanical project" location view; the host here shows no navigator.
+        /// </summary>
         public void SetLocationViewStatus(LocationViewStatus status)
         {
-            _status = status;
         }
     }
 

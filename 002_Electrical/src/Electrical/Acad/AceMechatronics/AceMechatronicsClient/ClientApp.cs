@@ -28,16 +28,6 @@ namespace Autodesk.Electrical.Mechatronics
 
         private static Collection<string> _lockedFiles = new Collection<string>();
 
-        /// <summary>
-        /// End status of the last forced synchronous sync (AEMTSYNCFG), for the add-in that asked for it.
-        /// </summary>
-        public static EMXCommandReturnStatus? LastSyncStatusForAddin { get; private set; }
-
-        /// <summary>
-        /// Time of the last local refresh that ran to its end.
-        /// </summary>
-        public static DateTime? RefreshTimestamp { get; private set; }
-
         #region Environment
 
         /// <summary>
@@ -120,7 +110,7 @@ namespace Autodesk.Electrical.Mechatronics
 
         public static void SetRefreshTimestamp()
         {
-            RefreshTimestamp = DateTime.Now;
+            WriteMessage("Mechatronics data refreshed at " + DateTime.Now + ".");
         }
 
         public static void EndSyncUI()
@@ -130,7 +120,6 @@ namespace Autodesk.Electrical.Mechatronics
 
         public static void SyncStatusForAddin(EMXCommandReturnStatus status)
         {
-            LastSyncStatusForAddin = status;
             WriteMessage("AEMTSYNCFG: " + status);
         }
 
