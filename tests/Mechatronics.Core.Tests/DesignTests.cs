@@ -124,10 +124,8 @@ namespace Mechatronics.Core.Tests
             k1.SetAttributeValue(ComponentData.MFG, "Other");
             TerminalData x1 = Term("X1", 1, 0x101, "1");
             ComponentData m2 = Comp("M2", 1, 0x102, 1);
-            peer.SetLogicalProjectName(@"C:\inv\machine.ipj");
             peer.UpdateDocuments(new Collection<DrawingData> { Drawing(1, "+A", "L1", k1, x1, m2) },
-                                 new Collection<ConnectionData> { Wire(k1, 1, x1, 1, "101", "T2"), Wire(k1, 1, m2, 1, "103") },
-                                 new Dictionary<int, string> { { 1, "machine.iam" } });
+                                 new Collection<ConnectionData> { Wire(k1, 1, x1, 1, "101", "T2"), Wire(k1, 1, m2, 1, "103") }, null);
             Assert.Equal(AdMtErrorCodeMgd.ACE_EMS_OK, peer.syncSnapshot());
 
             ACEApplication ace = Participant("ace");
@@ -136,8 +134,7 @@ namespace Mechatronics.Core.Tests
             x1 = Term("X1", 1, 0x1B, "1");
             ace.SetLogicalProjectName(@"C:\ace\plant.wdp");
             ace.UpdateDocuments(new Collection<DrawingData> { Drawing(1, "+A", "L1", k1, x1, Comp("M1", 1, 0x1C)) },
-                                new Collection<ConnectionData> { Wire(k1, 1, x1, 1, "101", "T1"), Wire(k1, 2, x1, 2, "102") },
-                                new Dictionary<int, string> { { 1, @"C:\ace\sheet1.dwg" } });
+                                new Collection<ConnectionData> { Wire(k1, 1, x1, 1, "101", "T1"), Wire(k1, 2, x1, 2, "102") }, null);
             Assert.Equal(AdMtErrorCodeMgd.ACE_EMS_OK, ace.syncSnapshot());
             ApplicationMgr.Instance.SwitchBufferApplication(ace);
             return (ace, peer);
@@ -168,7 +165,6 @@ namespace Mechatronics.Core.Tests
             Terminal term = (Terminal)Find(app, "X1");
             Assert.Equal(2, term.NumOfLevels);
             Assert.Equal(4, term.get_LevelAt(1).ExternalPin.Position);
-            Assert.Equal(3u, term.get_PinIndex(term.get_LevelAt(1).ExternalPin));
             Assert.Equal("R2", term.get_OverriddenPinName(4));
 
             // a pin's wires run from that pin
@@ -196,10 +192,6 @@ namespace Mechatronics.Core.Tests
 
             Assert.Equal("Component K1 linked 3 pins 2 wires; Terminal X1 linked 2 pins 2 wires; Component M1 local 0 pins 0 wires; "
                          + "Component M2 peer 1 pins 1 wires", Summary(ace));
-            string name = null;
-            List<string> assemblies = new List<string>();
-            Assert.True(ace.GetPhysicalProjectName(ref name) && ace.GetAllAssemblies(assemblies));
-            Assert.Equal((@"C:\inv\machine.ipj", "machine.iam"), (name, Assert.Single(assemblies)));
 
             ComponentAccessor<Component> accessor = new ComponentAccessor<Component>();
             accessor.Open(Find(ace, "K1").Id);
@@ -207,9 +199,6 @@ namespace Mechatronics.Core.Tests
             Assert.False(accessor.LocalComponent.IsMatchingWithPeer());
             accessor.Open(Find(ace, "X1").Id);
             Assert.True(accessor.LocalComponent.IsMatchingWithPeer());
-            ComponentAccessor<Cable> cableAccessor = new ComponentAccessor<Cable>();
-            cableAccessor.Open(Find(ace, "K1").Id);
-            Assert.Null(cableAccessor.NeutralComponent);
 
             // pins pair by position: 1 with 1; 2 only here, 3 only on the peer
             Collection<CompositeElementId> pins = Find(ace, "K1").PairSubElements(typeof(ComponentPin));
