@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using Autodesk.Electrical.Database;
 using Autodesk.ACE.LispUtil;
 using Autodesk.Mechatronics.Core;
-using client = AceCommonWrapper.ClientGlobalData;
+using client = Autodesk.Electrical.Mechatronics.ClientGlobalData;
 using AceMgdUtils;
 
 namespace Autodesk.Electrical.Mechatronics
