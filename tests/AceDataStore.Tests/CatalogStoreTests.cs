@@ -24,7 +24,7 @@ namespace AceDataStore.Tests
             Assert.True(store.getComponentCategoryNames(ref descs));                // the first call made MISC_CAT
             Assert.Equal(new[] { "CR=Control relays", "MISC_CAT=Miscellaneous" }, descs.Select(d => d.Key + "=" + d.Value).OrderBy(s => s));
 
-            DataTable entries = store.getCatalogEntries("CR", new[] { Id("ab", "700-p200a1"), Id("AB", "700-P200A1", "kit1"), Id("SIE", "3RH2122"), Id("XX", "NONE") });
+            DataTable entries = store.getCatalogEntries("CR", new[] { Id("ab", "700-p200a1"), Id("AB", "700-P200A1", "kit1"), Id("SIE", "3RH2122"), Id("XX", "NONE"), Id("", "") });   // an invalid last item leaves no dangling OR
             Assert.Equal(new[] { "Contactor relay", "Relay with auxiliary contact", "Relay, 24VDC" }, entries.Rows.Cast<DataRow>().Select(r => (string)r["DESCRIPTION"]).OrderBy(s => s, StringComparer.Ordinal));
             Assert.Null(store.getCatalogEntry("NO_SUCH_CAT", Id("AB", "700-P200A1")));
             Assert.Equal(new[] { "AB 195-FA20 AUX20" }, store.getSubAssemblies(Id("AB", "700-P200A1", "KIT1"), "CR").Select(i => $"{i.Manufacturer} {i.CatalogNumber} {i.AssemblyCode}"));

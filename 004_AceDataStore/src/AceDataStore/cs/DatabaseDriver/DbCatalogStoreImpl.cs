@@ -922,7 +922,7 @@ namespace Autodesk.Electrical.Database
                         where.AppendFormat(" AND {0} IS NULL", attribNames[7]);
                     }
 
-                    if (idIdx != batchEnd - 1)
+                    if (Array.FindIndex(records, idIdx + 1, batchEnd - idIdx - 1, r => r.IsValid) >= 0)
                     {
                         where.AppendFormat(") OR ");
                     }
