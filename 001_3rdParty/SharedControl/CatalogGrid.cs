@@ -75,6 +75,7 @@ namespace Autodesk.Electrical.SharedControl
         {
             Category = category;
             View = null;
+            ViewModel.CatalogStore.clearCachedTable(); // the store's view of the last category reads no rows of this one
             m_search = new CataLogSearch(ViewModel.CatalogStore);
             m_search.prepareSearch(category, delegate { loaded(); });
         }

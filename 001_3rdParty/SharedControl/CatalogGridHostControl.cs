@@ -282,7 +282,13 @@ namespace Autodesk.Electrical.SharedControl
             m_editButtons.Visibility = m_grid.IsEditing ? Visibility.Visible : Visibility.Collapsed;
             m_dataGrid.ItemsSource = view;
             if (view != null && view.Count > 0 && m_hostMode == Mode.CATALOG_LOOKUP)
-                m_dataGrid.SelectedIndex = 0;
+            {
+                // the item the lookup was given (manufacturer and assembly code), else the first row
+                RowInfo[] rows = view.Cast<DataRowView>().Select(r => CatalogGrid.GetRowInfo(m_grid.Category, r.Row)).ToArray();
+                m_dataGrid.SelectedIndex = m_catalogData == null ? 0 : Math.Max(0, Array.FindIndex(rows, r =>
+                    r.Mfg.Equals(m_catalogData.Mfg ?? string.Empty, StringComparison.OrdinalIgnoreCase) &&
+                    r.AssemblyCode.Equals(m_catalogData.AssemblyCode ?? string.Empty, StringComparison.OrdinalIgnoreCase)));
+            }
         }
 
         private void ShowSymbols()

@@ -121,6 +121,20 @@ namespace AceCatalogBrowser.Tests
         }
 
         [Fact]
+        public void CatalogGridShowsTheRowsOfEachCategoryItSelects()
+        {
+            CatalogGrid grid = new CatalogGrid();
+            Assert.True(grid.OpenDatabase());
+            foreach (string category in new[] { "PB", "CR", "PB" })
+            {
+                using ManualResetEventSlim loaded = new ManualResetEventSlim();
+                grid.SelectCategory(category, loaded.Set);
+                Assert.True(loaded.Wait(10000));
+                Assert.Equal(2, grid.Search("").Count);
+            }
+        }
+
+        [Fact]
         public void CatLkupFindItemReturnsTheCatalogRow()
         {
             TypedValue[] result = Lisp("", Text("AECatLkupFindItem"), new TypedValue((int)LispDataType.ListBegin),
