@@ -170,7 +170,7 @@ namespace Autodesk.Mechatronics.Core
 
         private string LocalStoreFile
         {
-            get { return string.IsNullOrEmpty(_localStorePath) ? null : Path.Combine(_localStorePath, _projectName + ".local" + ProjectFileExtension); }
+            get { return string.IsNullOrEmpty(_localStorePath) || string.IsNullOrEmpty(_projectName) ? null : Path.Combine(_localStorePath, _projectName + ".local" + ProjectFileExtension); }
         }
 
         /// <summary>

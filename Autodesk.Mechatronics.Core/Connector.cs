@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 
 namespace Autodesk.Mechatronics.Core
 {
@@ -188,7 +189,7 @@ namespace Autodesk.Mechatronics.Core
         /// </summary>
         public string WireId
         {
-            get { return null; }
+            get { return GetAttribute(ConnectionData.WIREID); }
         }
 
         public InstallationLocation CableInsLoc
@@ -207,7 +208,11 @@ namespace Autodesk.Mechatronics.Core
         /// </summary>
         public double Length
         {
-            get { return -1; }
+            get
+            {
+                object length = Wire.Data.GetAttributeValue(ConnectionData.LENGTH);
+                return length == null ? -1 : Convert.ToDouble(length, CultureInfo.InvariantCulture);
+            }
         }
 
         #endregion

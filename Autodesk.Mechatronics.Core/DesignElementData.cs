@@ -224,6 +224,8 @@ namespace Autodesk.Mechatronics.Core
         public const string CABLEINST = "CABLEINST";
         public const string CABLELOC = "CABLELOC";
         public const string CABLECOLOR = "CABLECOLOR";
+        public const string WIREID = "WIREID";
+        public const string LENGTH = "LENGTH";
 
         public ConnectionData(ConnectionPtData start, ConnectionPtData end)
         {

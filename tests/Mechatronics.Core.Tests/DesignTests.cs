@@ -69,9 +69,10 @@ namespace Mechatronics.Core.Tests
             return drawing;
         }
 
-        private static ConnectionData Wire(ComponentData from, int fromPin, ComponentData to, int toPin, string wireNo, string type = null, string cable = null)
+        private static ConnectionData Wire(ComponentData from, int fromPin, ComponentData to, int toPin, string wireNo, string type = null, string cable = null, double? length = null)
         {
             ConnectionData conn = new ConnectionData(new ConnectionPtData(from, Pin(fromPin)), new ConnectionPtData(to, Pin(toPin)));
+            conn.SetAttributeValue(ConnectionData.LENGTH, length);
             conn.SetAttributeValue(ConnectionData.WIRENO, wireNo);
             conn.SetAttributeValue(ConnectionData.CATALOGNUM, type);
             conn.SetAttributeValue(ConnectionData.CABLE, cable);
@@ -125,7 +126,7 @@ namespace Mechatronics.Core.Tests
             TerminalData x1 = Term("X1", 1, 0x101, "1");
             ComponentData m2 = Comp("M2", 1, 0x102, 1);
             peer.UpdateDocuments(new Collection<DrawingData> { Drawing(1, "+A", "L1", k1, x1, m2) },
-                                 new Collection<ConnectionData> { Wire(k1, 1, x1, 1, "101", "T2"), Wire(k1, 1, m2, 1, "103") }, null);
+                                 new Collection<ConnectionData> { Wire(k1, 1, x1, 1, "101", "T2"), Wire(k1, 1, m2, 1, "103", length: 2.5) }, null);
             Assert.Equal(AdMtErrorCodeMgd.ACE_EMS_OK, peer.syncSnapshot());
 
             ACEApplication ace = Participant("ace");
@@ -213,7 +214,9 @@ namespace Mechatronics.Core.Tests
             DirectedWirePair pair = Assert.Single(pairs);
             Assert.Equal(("101", "101", true, false), (local[pair.LocalIndex].Name, peerWires[pair.PeerIndex].Name, pair.MatchingToComponent, pair.MatchingWireProperties));
             Assert.Empty(unpairedLocal);
-            Assert.Equal("103", peerWires[Assert.Single(unpairedPeer)].Name);
+            DirectedWire peerOnly = peerWires[Assert.Single(unpairedPeer)];
+            // the routed length comes through the link file as text; a wire without one answers -1
+            Assert.Equal(("103", 2.5, -1.0), (peerOnly.Name, peerOnly.Length, local[0].Length));
         }
 
         [Fact]

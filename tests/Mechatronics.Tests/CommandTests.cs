@@ -18,7 +18,7 @@ namespace Mechatronics.Tests
     {
         /// <summary>
         /// Makes proj.wdp with proj.mdb and proj_cat.mdb (from the scripts) the active project, linked to
-        /// the mechatronics project "mech" beside it when asked, and starts the plug-in.
+        /// the mechatronics project "mech" beside it when asked, and starts the plug-in; ApplicationData is that folder too.
         /// </summary>
         static Project StartOnProject(bool linked)
         {
@@ -28,6 +28,7 @@ namespace Mechatronics.Tests
             CreateDb(Path.Combine(dir, "proj_cat.mdb"), "catalog.sql");
             string wdp = Path.Combine(dir, "proj.wdp");
             File.WriteAllLines(wdp, new[] { "SCH01.DWG", "PNL01.DWG" });
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", dir); // ApplicationData (the synchronization log) here
             AcadApp.SetSystemVariable("AELOCATIONVIEW", 0);
             AcadApp.DocumentManager.MdiActiveDocument.SetLispSymbol("GBL_wd_prj", wdp);
             Project prj = ProjectManager.GetInstance().GetActiveProject();
@@ -125,10 +126,13 @@ namespace Mechatronics.Tests
         [Fact]
         public void AEMTSYNCFG_reports_success_to_the_addin()
         {
-            StartOnProject(linked: true);
+            Project prj = StartOnProject(linked: true);
 
             Assert.Contains("AEMTSYNCFG: Successful", Output(new Commands().SyncMTFG));
             Assert.NotEqual(DateTime.MinValue, ActiveDesign.GetLastSynchronizedTime());
+            // the synchronization log the project properties open
+            string log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Autodesk", "mech.log");
+            Assert.EndsWith(" " + prj.GetProjectID() + ": Successful", Assert.Single(File.ReadAllLines(log)));
         }
 
         [Fact]
@@ -150,16 +154,21 @@ namespace Mechatronics.Tests
             Assert.Equal(ClientApp.ErrorCode.Succeed, ClientApp.UnlinkMtProject(Path.GetFileName(mtPath), Path.GetDirectoryName(mtPath), second));
             Assert.False(second.GetProjectData(ref mtPath, ref key, false));
             ClientApp.UnlockProjectFiles(locked);
-            Assert.False(ClientApp.EnsureFilesLockedBeforeLinkSetup());
+            Collection<string> relocked = new Collection<string>(); // released: it can be taken again
+            ClientApp.LockProjectFiles(ref relocked);
+            Assert.Equal(new[] { second.GetProjectID() }, relocked);
         }
 
         [Fact]
         public void AEMTSYNCFG_on_a_project_without_link_is_cancelled()
         {
-            StartOnProject(linked: false);
+            Project prj = StartOnProject(linked: false);
 
             Assert.Contains("AEMTSYNCFG: Cancel", Output(new Commands().SyncMTFG));
             Assert.Empty(ActiveDesign.GetComponents());
+            new Commands().ReloadMT(); // refreshed, but there is no mechatronics project to store it for
+            Assert.NotEmpty(ActiveDesign.GetComponents());
+            Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(prj.GetProjectID()), "*.emx"));
         }
     }
 }

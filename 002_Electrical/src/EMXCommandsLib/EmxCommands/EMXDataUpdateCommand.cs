@@ -557,7 +557,7 @@ namespace Autodesk.Electrical.Mechatronics
                 ShowVersionMismatchSyncFailureMessage();
             }
             SendCommandEnd();
-            ClientApp.EndSyncUI();
+            ClientApp.EndSyncUI(m_isInProgress ? (m_bFailed ? EMXCommandReturnStatus.Fail : EMXCommandReturnStatus.Successful) : EMXCommandReturnStatus.Cancel);
         }
 
         public override bool IsCheckVeto

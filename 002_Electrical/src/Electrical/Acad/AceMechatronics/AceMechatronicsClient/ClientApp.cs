@@ -113,9 +113,20 @@ namespace Autodesk.Electrical.Mechatronics
             WriteMessage("Mechatronics data refreshed at " + DateTime.Now + ".");
         }
 
-        public static void EndSyncUI()
+        /// <summary>
+        /// Ends a synchronization; that of a linked project adds its result to the project's synchronization log
+        /// (&lt;ApplicationData&gt;/Autodesk/&lt;mechatronics project name&gt;.log, which the project properties open).
+        /// </summary>
+        public static void EndSyncUI(EMXCommandReturnStatus status)
         {
             WriteMessage("Mechatronics data synchronization ended.");
+            string linkFile = GetActiveLinkFile();
+            if (string.IsNullOrEmpty(linkFile))
+                return;
+            string logFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Autodesk");
+            Directory.CreateDirectory(logFolder);
+            File.AppendAllText(Path.Combine(logFolder, Path.GetFileNameWithoutExtension(linkFile) + ".log"),
+                               DateTime.Now + " " + ClientGlobalData.GetInstance().GetClientActiveProject().GetProjectID() + ": " + status + Environment.NewLine);
         }
 
         public static void SyncStatusForAddin(EMXCommandReturnStatus status)
@@ -292,12 +303,15 @@ namespace Autodesk.Electrical.Mechatronics
         }
 
         /// <summary>
-        /// The link setup may change the active project only while its project file is taken.
+        /// The link setup may change the active project only while its project file is taken; the user is told when it is not.
         /// </summary>
         public static bool EnsureFilesLockedBeforeLinkSetup()
         {
             Project.Project prj = ClientGlobalData.GetInstance().GetClientActiveProject();
-            return null != prj && _lockedFiles.Contains(prj.GetProjectID());
+            bool locked = null != prj && _lockedFiles.Contains(prj.GetProjectID());
+            if (null != prj && !locked)
+                TaskDialogUtils.ShowTaskDialog(null, TaskDialogUtils.TaskDialogType.MechatronicsVaultWdpWriteAccessDenied);
+            return locked;
         }
 
         #endregion
