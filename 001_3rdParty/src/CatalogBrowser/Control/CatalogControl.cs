@@ -819,7 +819,7 @@ namespace Autodesk.Electrical.AceCatalogBrowser
 
             //returns a list of pins: 
             //((5005 . "1") (5005 . "COM") (5005 . "I") (5005 . "IG") (5005 . "N.O.") (5005 . "NC") (5005 . "T1") (5005 . "T3") (5019))
-            string pinList = Autodesk.AutoCAD.ApplicationServices.Core.Application.Invoke(args).ToString();
+            string pinList = Convert.ToString(Autodesk.AutoCAD.ApplicationServices.Core.Application.Invoke(args));
 
             if (!string.IsNullOrEmpty(pinList))
             {
@@ -877,6 +877,8 @@ namespace Autodesk.Electrical.AceCatalogBrowser
 
             ResultBuffer resultBuffer = new ResultBuffer(new TypedValue((int)LispDataType.Text, @"c:AEICONMENU"));
             ResultBuffer returnedResult = Autodesk.AutoCAD.ApplicationServices.Core.Application.Invoke(resultBuffer);
+            if (returnedResult == null)
+                return symData;
 
             // Check first and second parameters of returned result for the symbol name
             // and the optional symbol file path respectively.

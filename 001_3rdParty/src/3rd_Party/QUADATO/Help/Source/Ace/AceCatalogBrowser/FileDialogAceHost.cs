@@ -42,7 +42,10 @@ namespace Autodesk.Electrical.AceCatalogBrowser
                 {
                     rb.Add(new TypedValue((int)LispDataType.Nil));//not title passed
                 }
-                string lispval = Application.Invoke(rb).ToString();
+                ResultBuffer returnedResult = Application.Invoke(rb);
+                if (returnedResult == null)
+                    return output;
+                string lispval = returnedResult.ToString();
                 lispval = ParseLispString(lispval);
                 //escape backslash
                 lispval = lispval.Replace("\\", "\\\\");
