@@ -171,6 +171,7 @@ namespace Autodesk.Electrical.Mechatronics {
                             Collection<string> filterTags = new Collection<string>();
                             filterTags.Add("IEC_INST");
                             filterTags.Add("IEC_LOC");
+                            install = new InstallationLocation();
                             OrderedDictionary orderedDict = projStore.getDrawingProperties(dg.ID, filterTags);
                             if(orderedDict != null) {
                                 string instCode = orderedDict["IEC_INST"] as string;
@@ -192,7 +193,7 @@ namespace Autodesk.Electrical.Mechatronics {
                     }
 
                     OrderedDictionary mtCompDataGrpByDwgName = null;
-                    IDictionaryEnumerator ide = dsMTCompDataGrpByDwgName.GetEnumerator();
+                    IDictionaryEnumerator ide = (dsMTCompDataGrpByDwgName ?? new OrderedDictionary()).GetEnumerator();
                     while(ide.MoveNext()) {
                         CheckCancelToken();
                         ComponentTag ctag = ide.Key as ComponentTag;
