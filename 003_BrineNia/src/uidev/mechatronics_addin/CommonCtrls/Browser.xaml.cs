@@ -886,9 +886,12 @@ namespace Autodesk.Mechatronics.CommonCtrls
                     }
 
                     listenerDelegate(this, args);
-                    viewModel.IsInteractiveCommandRunning = false;
                 }
                 catch (Exception) { }
+                finally
+                {
+                    viewModel.IsInteractiveCommandRunning = false;
+                }
             }
         }
 
