@@ -37,7 +37,7 @@ namespace AceDataStore.Tests
                 Assert.True(store.getComponentOccs(dwg.ID, Comps | Terms, true, Props(), ref occs));
             var byTag = occs.Cast<System.Collections.DictionaryEntry>().ToDictionary(e => ((ComponentTag)e.Key).Tag + "/" + ((e.Key as TerminalTag)?.LinkTerm),
                                                                                    e => (Collection<ComponentOcc>)e.Value);
-            Assert.Equal(new[] { "CR1/", "PLC1/", "TB1/LT1", "TB1/LT2" }, byTag.Keys.OrderBy(k => k));
+            Assert.Equal(new[] { "CR1/", "PLC1/", "TB1/LT1", "TB1/LT2" }, byTag.Keys.OrderBy(k => k));   // the panel's "cr1" is CR1
 
             var cr1 = byTag["CR1/"];
             Assert.Equal(new[] { OccType.GenericParent, OccType.GenericChild, OccType.GenericPanel }, cr1.Select(o => o.OccurrenceType));

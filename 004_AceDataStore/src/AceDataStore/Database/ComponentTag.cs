@@ -56,7 +56,7 @@ namespace Autodesk.Electrical.Database
 
         public override bool Equals(object obj)
         {
-            if (this.GetType() == obj.GetType())
+            if (obj != null && this.GetType() == obj.GetType())
             {
                 ComponentTag tag = obj as ComponentTag;
                 if (tag != null)
@@ -113,14 +113,19 @@ namespace Autodesk.Electrical.Database
             string locStr = this.Location;
             if (mIsIECMode)
             {
-                return ((tagStr != null) ? tagStr.GetHashCode() : 0) ^
-                       ((instStr != null) ? instStr.GetHashCode() : 0) ^
-                       ((locStr != null) ? locStr.GetHashCode() : 0);
+                return HashOf(tagStr) ^
+                       HashOf(instStr) ^
+                       HashOf(locStr);
             }
             else
             {
-                return (tagStr != null) ? tagStr.GetHashCode() : 0;
+                return HashOf(tagStr);
             }
+        }
+
+        private static int HashOf(string s)
+        {
+            return string.IsNullOrWhiteSpace(s) ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(s);
         }
 
         public string Tag
