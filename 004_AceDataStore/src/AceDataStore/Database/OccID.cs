@@ -87,8 +87,8 @@ namespace Autodesk.Electrical.Database
 
         public override int GetHashCode()
         {
-            return ((DrawingPath != null) ? DrawingPath.GetHashCode() : 0) ^
-                    ((EntityHandle != null) ? EntityHandle.GetHashCode() : 0);
+            return ((!string.IsNullOrWhiteSpace(DrawingPath)) ? StringComparer.OrdinalIgnoreCase.GetHashCode(DrawingPath) : 0) ^
+                    ((!string.IsNullOrWhiteSpace(EntityHandle)) ? StringComparer.OrdinalIgnoreCase.GetHashCode(EntityHandle) : 0);
         }
 
         /// <summary>
