@@ -22,7 +22,7 @@ namespace Autodesk.Electrical.Database
 
         public override bool Equals(object obj)
         {
-            if (this.GetType() == obj.GetType())
+            if (obj != null && this.GetType() == obj.GetType())
             {
                 TerminalTag tTag = obj as TerminalTag;
                 if (tTag != null)
@@ -50,7 +50,7 @@ namespace Autodesk.Electrical.Database
         public override int GetHashCode()
         {
             string linkTermStr = this.LinkTerm;
-            return base.GetHashCode() ^ ((linkTermStr != null) ? linkTermStr.GetHashCode() : 0);
+            return base.GetHashCode() ^ ((!string.IsNullOrWhiteSpace(linkTermStr)) ? StringComparer.OrdinalIgnoreCase.GetHashCode(linkTermStr) : 0);
         }
         
         public string LinkTerm
@@ -151,7 +151,7 @@ namespace Autodesk.Electrical.Database
         public override int GetHashCode()
         {
             string numStr = this.Number;
-            return base.GetHashCode() ^ ((numStr != null) ? numStr.GetHashCode() : 0);
+            return base.GetHashCode() ^ ((!string.IsNullOrWhiteSpace(numStr)) ? StringComparer.OrdinalIgnoreCase.GetHashCode(numStr) : 0);
         }
 
         public string Number
