@@ -11,7 +11,7 @@ namespace Autodesk.Electrical.Database
 
         public override bool Equals(object obj)
         {
-            if (this.GetType() == obj.GetType())
+            if (obj != null && this.GetType() == obj.GetType())
             {
                 WireTypeId wireTypeId = obj as WireTypeId;
                 if ((wireTypeId != null) && (wireTypeId.DrawingIndex == this.DrawingIndex) && 
@@ -25,7 +25,7 @@ namespace Autodesk.Electrical.Database
 
         public override int GetHashCode()
         {
-            return this.DrawingIndex.GetHashCode() ^ ((LayerName != null) ? LayerName.GetHashCode() : 0);
+            return this.DrawingIndex.GetHashCode() ^ ((LayerName != null) ? System.StringComparer.OrdinalIgnoreCase.GetHashCode(LayerName) : 0);
         }
 
         public int DrawingIndex { get; set; }
