@@ -36,6 +36,7 @@ namespace AceDataStore.Tests
             Assert.True(store.add2dBlockNames("CR", Id("AB", "700-P200A1"), new[] { "HCR2" }, null, view));
             Assert.True(store.get2dBlockNames("CR", Id("AB", "700-P200A1"), out OrderedDictionary blocks));
             Assert.Equal("HCR1=coil;HCR2=null", Symbols(blocks));
+            Assert.True(store.add2dBlockNames("CR", Id("SIE", "3RH2122"), new[] { "HCR3" }));    // no cached view to update
 
             DataView edit = store.createEditView(null, null, "CR", view, -1, null);
             DataRowView relay = edit.Cast<DataRowView>().Single(r => r["CATALOG"].ToString() == "700-P200A1" && r["ASSEMBLYCODE"] is DBNull);

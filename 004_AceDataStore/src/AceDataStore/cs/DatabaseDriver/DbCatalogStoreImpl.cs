@@ -1163,7 +1163,7 @@ namespace Autodesk.Electrical.Database
                 {
                     //On a rainy day a task flies in and ahead of it's flight path lies 
                     //an exception!! (or just cancelled) Let's get off it's way quickly!
-                    mCurCatView.RowFilter = null;
+                    if (mCurCatView != null) mCurCatView.RowFilter = null;
                 }
             }
             if (mCurCatTable == null)
@@ -2385,6 +2385,7 @@ namespace Autodesk.Electrical.Database
             }
             catch (Exception e1)
             {
+                return false;
             }
             clearEditData();
             return e.RowErrors.Count <= 0;
@@ -3349,9 +3350,10 @@ namespace Autodesk.Electrical.Database
                         "IS NULL;" : string.Format("={0};", queryBuilder.GetQuotedValue(catId.AssemblyCode, false));
 
             int recordsAffected = 0;
-            if (mDbStore.executeNonQuery(query, ref recordsAffected) && viewForUpdate != null)
+            if (mDbStore.executeNonQuery(query, ref recordsAffected))
             {
-                updateCachedSymbolNames(catName, catId, is2D,
+                if (viewForUpdate != null)
+                    updateCachedSymbolNames(catName, catId, is2D,
                                             CatalogStringBuilder.GenerateSymbolString(symbolNames), viewForUpdate);
                 return true;
             }
