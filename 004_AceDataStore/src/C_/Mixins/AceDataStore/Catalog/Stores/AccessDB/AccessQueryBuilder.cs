@@ -138,7 +138,7 @@ namespace Autodesk.Electrical.Database
             var dbSafeColumnNameList = string.Empty;
             var columnArray = columnNameList.Split(
                 new[] { "," },
-                StringSplitOptions.RemoveEmptyEntries);
+                StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).ToArray();
 
             var i = 0;
             foreach (var c in columnArray)
