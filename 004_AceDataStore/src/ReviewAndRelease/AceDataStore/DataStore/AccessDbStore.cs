@@ -557,9 +557,19 @@ namespace Autodesk.Electrical.Database
                 using (OleDbCommand cmd = new OleDbCommand(query, c))
                 using (OleDbDataReader reader = cmd.ExecuteReader())
                 {
-                    // Load records from OleDbDataReader into a DataTable
+                    // Load the requested range of records from OleDbDataReader into a DataTable
                     DataTable tempTable = new DataTable();
-                    tempTable.Load(reader);
+                    for (int i = 0; i < reader.FieldCount; i++)
+                        tempTable.Columns.Add(reader.GetName(i), reader.GetFieldType(i));
+                    int skipped = 0;
+                    while (skipped < startIdx && reader.Read())
+                        skipped++;
+                    object[] values = new object[reader.FieldCount];
+                    while ((MaxRows <= 0 || tempTable.Rows.Count < MaxRows) && reader.Read()) {
+                        reader.GetValues(values);
+                        tempTable.Rows.Add(values);
+                    }
+                    tempTable.AcceptChanges();
 
                     // Merge the loaded records into the provided DataTable
                     int count = tempTable.Rows.Count;
