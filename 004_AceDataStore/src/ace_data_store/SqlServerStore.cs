@@ -413,7 +413,7 @@ namespace Autodesk.Electrical.Database
                         }
                     }
 
-                    if (ex.Errors.Cast<SqlError>().All(x => CanRetry(x)))
+                    if (idx < MaximumNumberOfRetries - 1 && ex.Errors.Cast<SqlError>().All(x => CanRetry(x)))
                         continue;
 
                     DataStoreLogger.WriteToLogFile(this.GetType().Name, ex);
@@ -479,7 +479,7 @@ namespace Autodesk.Electrical.Database
                 }
                 catch(Exception ex)
                 {
-                    if(ex is SqlException && ((SqlException)ex).Errors.Cast<SqlError>().All(x => CanRetry(x)))
+                    if(idx < MaximumNumberOfRetries - 1 && ex is SqlException && ((SqlException)ex).Errors.Cast<SqlError>().All(x => CanRetry(x)))
                         continue;
     
                     DataStoreLogger.WriteToLogFile(this.GetType().Name, ex);
@@ -507,17 +507,19 @@ namespace Autodesk.Electrical.Database
             bool retVal = false;
 
             var queriesCount = 0;
+            var committedCount = 0;
 
             for (var idx = 0; idx < MaximumNumberOfRetries; idx++)
             {
                 SqlTransaction trans = null;
+                queriesCount = 0;
                 try
                 {
                     using (var conn = GetActiveSqlConnection())
                     {
                         trans = conn.BeginTransaction();
 
-                        foreach (var query in queries)
+                        foreach (var query in queries.Skip(committedCount))
                         {
                             queriesCount++;
                             using (var cmd = new SqlCommand(query, conn))
@@ -529,6 +531,7 @@ namespace Autodesk.Electrical.Database
                                 if (queriesCount >= TRANSACTION_MAX_QUERIES_COUNT)
                                 {
                                     trans.Commit();
+                                    committedCount += queriesCount;
                                     trans = conn.BeginTransaction();
                                     queriesCount = 0;
                                 }
@@ -548,7 +551,7 @@ namespace Autodesk.Electrical.Database
                         trans.Rollback();
                     }
 
-                    if (ex is SqlException && ((SqlException)ex).Errors.Cast<SqlError>().All(x => CanRetry(x)))
+                    if (idx < MaximumNumberOfRetries - 1 && ex is SqlException && ((SqlException)ex).Errors.Cast<SqlError>().All(x => CanRetry(x)))
                         continue;
 
                     DataStoreLogger.WriteToLogFile(this.GetType().Name, ex);
@@ -593,7 +596,7 @@ namespace Autodesk.Electrical.Database
                 }
                 catch (Exception ex)
                 {
-                    if (ex is SqlException && ((SqlException)ex).Errors.Cast<SqlError>().All(x => CanRetry(x)))
+                    if (idx < MaximumNumberOfRetries - 1 && ex is SqlException && ((SqlException)ex).Errors.Cast<SqlError>().All(x => CanRetry(x)))
                         continue;
             
                     DataStoreLogger.WriteToLogFile(GetType().Name, ex);
