@@ -139,7 +139,7 @@ namespace Autodesk.Electrical.Data
 
         public override bool Equals(object obj)
         {
-            if (GetType() == obj.GetType())
+            if (obj != null && GetType() == obj.GetType())
             {
                 TerminalTag termTag = obj as TerminalTag;
                 if (termTag != null)
@@ -165,7 +165,7 @@ namespace Autodesk.Electrical.Data
         public override int GetHashCode()
         {
             int hashData = base.GetHashCode();
-            hashData ^= this.LinkTerm == null ? 0 : this.LinkTerm.GetHashCode();
+            hashData ^= string.IsNullOrWhiteSpace(this.LinkTerm) ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(this.LinkTerm);
 
             return hashData;
         }
@@ -262,7 +262,7 @@ namespace Autodesk.Electrical.Data
         public override int GetHashCode()
         {
             int hashData = base.GetHashCode();
-            hashData ^= this.Number == null ? 0 : this.Number.GetHashCode();
+            hashData ^= string.IsNullOrWhiteSpace(this.Number) ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(this.Number);
 
             return hashData;
         }
