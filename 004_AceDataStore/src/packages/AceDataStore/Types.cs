@@ -235,8 +235,8 @@ namespace Autodesk.Electrical.Data
 
         public override int GetHashCode()
         {
-            int hashData = DrawingPath == null ? 0 : DrawingPath.GetHashCode();
-            hashData ^= EntityHandle == null ? 0 : this.EntityHandle.GetHashCode();
+            int hashData = string.IsNullOrWhiteSpace(DrawingPath) ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(DrawingPath);
+            hashData ^= string.IsNullOrWhiteSpace(EntityHandle) ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(this.EntityHandle);
 
             return hashData;
         }
@@ -319,7 +319,7 @@ namespace Autodesk.Electrical.Data
 
         public override bool Equals(object obj)
         {
-            if (GetType() == obj.GetType())
+            if (obj != null && GetType() == obj.GetType())
             {
                 WireTypeId wireTypeId = obj as WireTypeId;
                 if (wireTypeId != null && wireTypeId.DrawingIndex == DrawingIndex &&
@@ -335,7 +335,7 @@ namespace Autodesk.Electrical.Data
         public override int GetHashCode()
         {
             int hashData = DrawingIndex.GetHashCode();
-            hashData ^= LayerName == null ? 0 : LayerName.GetHashCode();
+            hashData ^= LayerName == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(LayerName);
 
             return hashData;
         }
