@@ -5,14 +5,14 @@ using Xunit;
 
 namespace AceDataStore.Tests
 {
-    /// <summary>Job 1: the project database read as 002's DsToMtCoreDataMapper and LinkHelper read it.</summary>
+    /// <summary>Job 1: the project database read as Mechatronics' DsToMtCoreDataMapper and LinkHelper read it.</summary>
     public class ProjectStoreTests
     {
         const string Sch = @"C:\PROJ\SCH01.DWG", Pnl = @"C:\PROJ\PNL01.DWG";
         const OccType Comps = OccType.GenericParent | OccType.GenericChild | OccType.GenericPanel;
         const OccType Terms = OccType.SchematicTerminal | OccType.PanelTerminal;
 
-        // the attributes 002 asks for (DsToMtDataConverter.ComponentProperties)
+        // the attributes Mechatronics asks for (DsToMtDataConverter.ComponentProperties)
         static Collection<string> Props() => new Collection<string> { "CAT", "ASSYCODE", "DESC1", "DESC2", "DESC3", "MFG", "ITEM", "RATING1", "RATING2", "*CATALOGCATEGORY" };
 
         static string Handles(IEnumerable<Occurrence> occs) => string.Join(" ", occs.Select(o => o.ID.EntityHandle).OrderBy(h => h));

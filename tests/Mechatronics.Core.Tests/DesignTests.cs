@@ -6,7 +6,7 @@ using Xunit;
 namespace Mechatronics.Core.Tests
 {
     /// <summary>
-    /// The mechatronics model as 002 feeds it (UpdateDocuments, syncSnapshot) and 003 reads it
+    /// The mechatronics model as Mechatronics feeds it (UpdateDocuments, syncSnapshot) and CommonCtrls reads it
     /// (ComponentAccessor, PairSubElements, GetWires, PairWires). The peer side is played by a second
     /// application on the same project file.
     /// </summary>
@@ -21,7 +21,7 @@ namespace Mechatronics.Core.Tests
                 Directory.Delete(_folder, true);
         }
 
-        #region Data as 002's DsToMtCoreDataMapper fills it
+        #region Data as Mechatronics' DsToMtCoreDataMapper fills it
 
         private static ComponentData Comp(ComponentData comp, string tag, int docIndex, long handle, params int[] pins)
         {
