@@ -922,16 +922,16 @@ namespace Autodesk.Electrical.Database
                 colSelect.Add("IEC_LOC");
                 OrderedDictionary dwgProp = this.getDrawingProperties(dwgId, colSelect);
 
-                string spec = null;
-                string area = null;
+                string dwgIecInst = null;
+                string dwgIecLoc = null;
 
                 if (dwgProp != null)
                 {
-                    spec = dwgProp["IEC_INST"] as string;
-                    area = dwgProp["IEC_LOC"] as string;
+                    dwgIecInst = dwgProp["IEC_INST"] as string;
+                    dwgIecLoc = dwgProp["IEC_LOC"] as string;
                 }
 
-                retCompTag = new ComponentTag(true, spec, area, compTag);
+                retCompTag = new ComponentTag(true, dwgIecInst, dwgIecLoc, compTag);
                 retCompTag.applyComponentOverride(compInst, compLoc);
             }
             else
@@ -2431,12 +2431,12 @@ namespace Autodesk.Electrical.Database
                 int dwgIndex = this.getDrawingIndex(dwgId);
                 if (dwgIndex > 0)
                 {
-                    Func<DataRow, Tuple<string, int>> func1 = (DataRow dr) =>
+                    Func<DataRow, Tuple<string, int>> getDrawingIdFunc = (DataRow dr) =>
                     {
                         return new Tuple<string, int>(dwgId.DrawingPath, dwgIndex);
                     };
 
-                    Func<Collection<Tuple<string, string, CompareOperator>>, bool> func3 = (Collection<Tuple<string, string, CompareOperator>> whereValues) =>
+                    Func<Collection<Tuple<string, string, CompareOperator>>, bool> getWhereValuesFunc = (Collection<Tuple<string, string, CompareOperator>> whereValues) =>
                     {
                         if (whereValues != null)
                         {
@@ -2448,7 +2448,7 @@ namespace Autodesk.Electrical.Database
 
                     };
 
-                    return this.getSchTerminalOccs(bIECMode, func1, null, func3, attributeNames, compOccs);
+                    return this.getSchTerminalOccs(bIECMode, getDrawingIdFunc, null, getWhereValuesFunc, attributeNames, compOccs);
                 }
             }
 
@@ -2462,12 +2462,12 @@ namespace Autodesk.Electrical.Database
                 int dwgIndex = this.getDrawingIndex(dwgId);
                 if (dwgIndex > 0)
                 {
-                    Func<DataRow, Tuple<string, int>> func1 = (DataRow dr) =>
+                    Func<DataRow, Tuple<string, int>> getDrawingIdFunc = (DataRow dr) =>
                     {
                         return new Tuple<string, int>(dwgId.DrawingPath, dwgIndex);
                     };
 
-                    Func<Collection<Tuple<string, string, CompareOperator>>, bool> func3 = (Collection<Tuple<string, string, CompareOperator>> whereValues) =>
+                    Func<Collection<Tuple<string, string, CompareOperator>>, bool> getWhereValuesFunc = (Collection<Tuple<string, string, CompareOperator>> whereValues) =>
                     {
                         if (whereValues != null)
                         {
@@ -2478,7 +2478,7 @@ namespace Autodesk.Electrical.Database
                         return false;
                     };
 
-                    return this.getPanelTerminalOccs(bIECMode, func1, null, func3, attributeNames, compOccs);
+                    return this.getPanelTerminalOccs(bIECMode, getDrawingIdFunc, null, getWhereValuesFunc, attributeNames, compOccs);
                 }
             }
 
@@ -2686,16 +2686,16 @@ namespace Autodesk.Electrical.Database
                 colSelect.Add("IEC_LOC");
                 OrderedDictionary dwgProp = this.getDrawingProperties(dwgId, colSelect);
 
-                string spec = null;
-                string area = null;
+                string dwgIecInst = null;
+                string dwgIecLoc = null;
 
                 if (dwgProp != null)
                 {
-                    spec = dwgProp["IEC_INST"] as string;
-                    area = dwgProp["IEC_LOC"] as string;
+                    dwgIecInst = dwgProp["IEC_INST"] as string;
+                    dwgIecLoc = dwgProp["IEC_LOC"] as string;
                 }
 
-                retTermLevelTag = new TerminalLevelTag(true, spec, area, termTag, termNumber, linkTerm);
+                retTermLevelTag = new TerminalLevelTag(true, dwgIecInst, dwgIecLoc, termTag, termNumber, linkTerm);
                 retTermLevelTag.applyComponentOverride(termInst, termLoc);
             }
             else
@@ -2718,16 +2718,16 @@ namespace Autodesk.Electrical.Database
                 colSelect.Add("IEC_LOC");
                 OrderedDictionary dwgProp = this.getDrawingProperties(dwgId, colSelect);
 
-                string spec = null;
-                string area = null;
+                string dwgIecInst = null;
+                string dwgIecLoc = null;
 
                 if (dwgProp != null)
                 {
-                    spec = dwgProp["IEC_INST"] as string;
-                    area = dwgProp["IEC_LOC"] as string;
+                    dwgIecInst = dwgProp["IEC_INST"] as string;
+                    dwgIecLoc = dwgProp["IEC_LOC"] as string;
                 }
 
-                retTermTag = new TerminalTag(true, spec, area, termTag, linkTerm);
+                retTermTag = new TerminalTag(true, dwgIecInst, dwgIecLoc, termTag, linkTerm);
                 retTermTag.applyComponentOverride(termInst, termLoc);
             }
             else
@@ -2968,12 +2968,12 @@ namespace Autodesk.Electrical.Database
                                 {
                                     // a terminal def level
                                     string label = dr["LABEL"].ToString();
-                                    string pinAttach = dr["PINL"].ToString();
-                                    string pinUp = dr["PINR"].ToString();
+                                    string pinLeft = dr["PINL"].ToString();
+                                    string pinRight = dr["PINR"].ToString();
                                     TermLevel termLevel = new TermLevel();
                                     termLevel.Attributes.Add("LABEL", label);
-                                    termLevel.Attributes.Add("PINL", pinAttach);
-                                    termLevel.Attributes.Add("PINR", pinUp);
+                                    termLevel.Attributes.Add("PINL", pinLeft);
+                                    termLevel.Attributes.Add("PINR", pinRight);
 
                                     if (getTermLevelAttFunc != null)
                                     {
