@@ -510,23 +510,23 @@ namespace Autodesk.Electrical.Database
         private string buildParametricQuery(string catName, string queryStr, string blockName = null)
         {
             string[] values = queryStr.Split(new[] { "#\t" }, StringSplitOptions.None);
-            string[] temp = null;
-            mCatStore.getAttribNames(catName, out temp, true);
+            string[] attribNames = null;
+            mCatStore.getAttribNames(catName, out attribNames, true);
 
             StringBuilder builder = new StringBuilder();
             builder.AppendFormat("SELECT * FROM {0} WHERE ", CatalogStoreFactory.Instance.ActiveQueryBuilder.GetDbSafeName(catName).ToString());
 
             if (!string.IsNullOrWhiteSpace(values[0]))
             {
-                builder.AppendFormat(" {0}='{1}' AND ", temp[1], escapeSqlLiteral(values[0].Trim()));
+                builder.AppendFormat(" {0}='{1}' AND ", attribNames[1], escapeSqlLiteral(values[0].Trim()));
             }
             if (!string.IsNullOrWhiteSpace(values[1]))
             {
-                builder.AppendFormat(" {0} LIKE '{1}%' AND ", temp[3], escapeSqlLiteral(values[1].Trim()));
+                builder.AppendFormat(" {0} LIKE '{1}%' AND ", attribNames[3], escapeSqlLiteral(values[1].Trim()));
             }
             if (!string.IsNullOrWhiteSpace(values[2]))
             {
-                builder.AppendFormat(" {0} LIKE '{1}%' AND ", temp[4], escapeSqlLiteral(values[2].Trim()));
+                builder.AppendFormat(" {0} LIKE '{1}%' AND ", attribNames[4], escapeSqlLiteral(values[2].Trim()));
             }
 
             // If the user entered a block name, make sure to filter based on if the block is in the equipment type for the block
@@ -534,7 +534,7 @@ namespace Autodesk.Electrical.Database
             {
                 builder.AppendFormat(" ({0} IS NULL OR {0} LIKE {1} OR {0} LIKE {2} OR " +
                                               "{0} LIKE {3} OR {0} LIKE {4}) AND ",
-                                        temp[15], string.Format("'{0}'", escapeSqlLiteral(blockName)),
+                                        attribNames[15], string.Format("'{0}'", escapeSqlLiteral(blockName)),
                                         string.Format("'%,{0}'", escapeSqlLiteral(blockName)),
                                         string.Format("'{0},%'", escapeSqlLiteral(blockName)),
                                         string.Format("'%,{0},%'", escapeSqlLiteral(blockName)));
@@ -543,7 +543,7 @@ namespace Autodesk.Electrical.Database
             // Make sure it is the entire matching component not an accessory inside an assembly
             if (mExcludeSubAssemblies)
             {
-                builder.AppendFormat(" (({0} IS NULL) OR ({0} = '')) AND ", temp[8]);
+                builder.AppendFormat(" (({0} IS NULL) OR ({0} = '')) AND ", attribNames[8]);
             }
             string qString = builder.Remove(builder.Length - 4, 4).Append(";").ToString();
 

@@ -668,10 +668,10 @@ namespace Autodesk.Electrical.Database
             {
                 throw;
             }
-            auto(ref mCurColNames, out attribNames);
+            collectAttribNames(ref mCurColNames, out attribNames);
             return true;
 
-            void auto(ref string[] usedAttribNames, out string[] outValues)
+            void collectAttribNames(ref string[] usedAttribNames, out string[] outValues)
             {
                 int totalCols = dt.Columns.Count;
                 outValues = new string[totalCols];
@@ -1604,8 +1604,8 @@ namespace Autodesk.Electrical.Database
         {
             bool retVal = true;
 
-            string catNumColName = mCurEditTable.Columns[1].ColumnName;
-            DataTable mfgs = mCurEditTable.DefaultView.ToTable(true, catNumColName);
+            string mfgColName = mCurEditTable.Columns[1].ColumnName;
+            DataTable mfgs = mCurEditTable.DefaultView.ToTable(true, mfgColName);
             DataTable dtPinLists = new DataTable();
 
             int totalRecords = mCurEditTable.Rows.Count;
@@ -1625,7 +1625,7 @@ namespace Autodesk.Electrical.Database
                 if (dtPinLists.Rows.Count == 0) continue; //a catalog doesn't have a pinlist :-(
               
                 DataView catalogs = new DataView(mCurEditTable,
-                                                    string.Format("{0}={1}", catNumColName, queryBuilder.GetQuotedValueForFilterExpression(mfgName, false)),
+                                                    string.Format("{0}={1}", mfgColName, queryBuilder.GetQuotedValueForFilterExpression(mfgName, false)),
                                                     string.Format("{0}, {1}", mCurEditTable.Columns[0].ColumnName,
                                                                               mCurEditTable.Columns[7].ColumnName),
                                                     DataViewRowState.CurrentRows);
@@ -2208,7 +2208,7 @@ namespace Autodesk.Electrical.Database
                                            DataTable favTable = null, string subAssmbQuery = null)
         {
             mCurEditCatName = catName;
-            bool aCheck = bgWorker != null && workEvArgs != null;
+            bool reportsProgress = bgWorker != null && workEvArgs != null;
 
             if (favTable == null && searchView == null)
             {
@@ -2256,7 +2256,7 @@ namespace Autodesk.Electrical.Database
                 }
                 catch (Exception){ }
 
-                if (aCheck)
+                if (reportsProgress)
                 {
                     if (bgWorker.CancellationPending)
                     {
@@ -2270,7 +2270,7 @@ namespace Autodesk.Electrical.Database
                 int prgsEndVal = catName == WIRE ? 20 : catName == PANEL ? 50 : 89;
 
                 appendPinlistAttributes();
-                if (!(aCheck ? fillPinlistRecords(bgWorker, workEvArgs, 10, prgsEndVal) : fillPinlistRecordsQuick()))
+                if (!(reportsProgress ? fillPinlistRecords(bgWorker, workEvArgs, 10, prgsEndVal) : fillPinlistRecordsQuick()))
                 {
                     return null;
                 }
@@ -2297,7 +2297,7 @@ namespace Autodesk.Electrical.Database
             mCurEditTable = mCurEditView.ToTable();
             mCurEditTable.AcceptChanges();
 
-            if (aCheck)
+            if (reportsProgress)
             {
                 if (bgWorker.CancellationPending)
                 {
@@ -2354,26 +2354,26 @@ namespace Autodesk.Electrical.Database
 
             try
             {
-                DataTable mCurModifiedTable = this.mCurEditTable.GetChanges();
+                DataTable modifiedTable = this.mCurEditTable.GetChanges();
 
-                if (mCurModifiedTable != null)
+                if (modifiedTable != null)
                 {
                     Collection<string> colNames = getColumnNamesFromTable(mCurEditTable, mNumCompAttribs);
                     if (colNames != null)
                     {
-                        this.mDbStore.Update(mCurModifiedTable, colNames, mCurEditCatName);
+                        this.mDbStore.Update(modifiedTable, colNames, mCurEditCatName);
                     }
                 }
 
-                if (mCurModifiedTable != null)
+                if (modifiedTable != null)
                 {
-                    mCurModifiedTable = this.mCurEditTable.GetChanges();
-                    commitPinListChanges(mCurModifiedTable);
+                    modifiedTable = this.mCurEditTable.GetChanges();
+                    commitPinListChanges(modifiedTable);
 
                     if (PANEL == mCurEditCatName)
-                        commitTermPropsChanges(mCurModifiedTable);
+                        commitTermPropsChanges(modifiedTable);
                     else if (WIRE == mCurEditCatName)
-                        commitCablePropsChanges(mCurModifiedTable);
+                        commitCablePropsChanges(modifiedTable);
 
                     createIndexOnComponentCategory(this.mCurEditCatName, true);
                     indexPinlistCategories(true);
