@@ -561,7 +561,7 @@ namespace Autodesk.Electrical.Database
         /// <returns>SQL string</returns>
         public string BuildCacheQuery(string cachedCatName)
         {
-            string sqlStr = string.Format("SELECT * FROM {0};", GetDbSafeName(cachedCatName)).ToString();
+            string sqlStr = string.Format("SELECT * FROM {0};", GetDbSafeName(cachedCatName));
 
             return sqlStr;
         }

@@ -514,7 +514,7 @@ namespace Autodesk.Electrical.Database
             mCatStore.getAttribNames(catName, out attribNames, true);
 
             StringBuilder builder = new StringBuilder();
-            builder.AppendFormat("SELECT * FROM {0} WHERE ", CatalogStoreFactory.Instance.ActiveQueryBuilder.GetDbSafeName(catName).ToString());
+            builder.AppendFormat("SELECT * FROM {0} WHERE ", CatalogStoreFactory.Instance.ActiveQueryBuilder.GetDbSafeName(catName));
 
             if (!string.IsNullOrWhiteSpace(values[0]))
             {

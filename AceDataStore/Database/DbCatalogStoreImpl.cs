@@ -93,7 +93,7 @@ namespace Autodesk.Electrical.Database
         /// <param name="connContext"></param>
         protected DbCatalogStoreImpl(ICatalogStore Parent, DbStoreMode mode, string connContext)
         {
-            var db = DataStoreCreator.Instance.Create(mode, connContext, (ErrorDataLog)null, true, false, false);
+            var db = DataStoreCreator.Instance.Create(mode, connContext, null, true, false, false);
             if (db == null)
             {
                 throw new NullReferenceException("dbStore");
@@ -1139,7 +1139,7 @@ namespace Autodesk.Electrical.Database
                         // all the exceptions that were thrown asynchronously
                         if (t.Exception.InnerException is AceDataAccessException && exceptionHandler != null)
                         {
-                            exceptionHandler((AceDataAccessException)t.Exception.InnerException, null, AceDbType.CATALOG);
+                            exceptionHandler(t.Exception.InnerException, null, AceDbType.CATALOG);
                         }
                         else
                         { //we can't handle the exception here
