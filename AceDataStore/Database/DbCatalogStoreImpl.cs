@@ -287,16 +287,14 @@ namespace Autodesk.Electrical.Database
         {
             if (string.IsNullOrEmpty(tableName)) return null;
 
-            DataTable schemaTable = mDbStore.GetSchemaTable(tableName);
-            return schemaTable ?? null;
+            return mDbStore.GetSchemaTable(tableName);
         }
 
         public DataTable fillSchemaSource(string tableName)
         {
             if (string.IsNullOrEmpty(tableName)) return null;
 
-            DataTable schemaDataTable = mDbStore.fillSchemaSource(tableName);
-            return schemaDataTable ?? null;
+            return mDbStore.fillSchemaSource(tableName);
         }
 
         /// <summary>

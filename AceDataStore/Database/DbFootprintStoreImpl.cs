@@ -379,8 +379,7 @@ namespace Autodesk.Electrical.Database
             }
 
             mCurEditView = mCurEditTable.DefaultView;
-            var sortStr = string.Empty; 
-            mCurEditView.Sort = sortStr;
+            mCurEditView.Sort = string.Empty;
 
             mCurEditTable = mCurEditView.ToTable();
             mCurEditTable.AcceptChanges();
