@@ -93,7 +93,7 @@ namespace Autodesk.Electrical.Database
         /// <param name="connContext"></param>
         protected DbCatalogStoreImpl(ICatalogStore Parent, DbStoreMode mode, string connContext)
         {
-            var db = DataStoreCreator.Instance.Create(mode, connContext, (ErrorDataLog)null, true, false, false);
+            var db = DataStoreCreator.Instance.Create(mode, connContext, null, true, false, false);
             if (db == null)
             {
                 throw new NullReferenceException("dbStore");
@@ -287,16 +287,14 @@ namespace Autodesk.Electrical.Database
         {
             if (string.IsNullOrEmpty(tableName)) return null;
 
-            DataTable schemaTable = mDbStore.GetSchemaTable(tableName);
-            return schemaTable ?? null;
+            return mDbStore.GetSchemaTable(tableName);
         }
 
         public DataTable fillSchemaSource(string tableName)
         {
             if (string.IsNullOrEmpty(tableName)) return null;
 
-            DataTable schemaDataTable = mDbStore.fillSchemaSource(tableName);
-            return schemaDataTable ?? null;
+            return mDbStore.fillSchemaSource(tableName);
         }
 
         /// <summary>
@@ -668,10 +666,10 @@ namespace Autodesk.Electrical.Database
             {
                 throw;
             }
-            auto(ref mCurColNames, out attribNames);
+            collectAttribNames(ref mCurColNames, out attribNames);
             return true;
 
-            void auto(ref string[] usedAttribNames, out string[] outValues)
+            void collectAttribNames(ref string[] usedAttribNames, out string[] outValues)
             {
                 int totalCols = dt.Columns.Count;
                 outValues = new string[totalCols];
@@ -1139,7 +1137,7 @@ namespace Autodesk.Electrical.Database
                         // all the exceptions that were thrown asynchronously
                         if (t.Exception.InnerException is AceDataAccessException && exceptionHandler != null)
                         {
-                            exceptionHandler((AceDataAccessException)t.Exception.InnerException, null, AceDbType.CATALOG);
+                            exceptionHandler(t.Exception.InnerException, null, AceDbType.CATALOG);
                         }
                         else
                         { //we can't handle the exception here
@@ -1604,8 +1602,8 @@ namespace Autodesk.Electrical.Database
         {
             bool retVal = true;
 
-            string catNumColName = mCurEditTable.Columns[1].ColumnName;
-            DataTable mfgs = mCurEditTable.DefaultView.ToTable(true, catNumColName);
+            string mfgColName = mCurEditTable.Columns[1].ColumnName;
+            DataTable mfgs = mCurEditTable.DefaultView.ToTable(true, mfgColName);
             DataTable dtPinLists = new DataTable();
 
             int totalRecords = mCurEditTable.Rows.Count;
@@ -1625,7 +1623,7 @@ namespace Autodesk.Electrical.Database
                 if (dtPinLists.Rows.Count == 0) continue; //a catalog doesn't have a pinlist :-(
               
                 DataView catalogs = new DataView(mCurEditTable,
-                                                    string.Format("{0}={1}", catNumColName, queryBuilder.GetQuotedValueForFilterExpression(mfgName, false)),
+                                                    string.Format("{0}={1}", mfgColName, queryBuilder.GetQuotedValueForFilterExpression(mfgName, false)),
                                                     string.Format("{0}, {1}", mCurEditTable.Columns[0].ColumnName,
                                                                               mCurEditTable.Columns[7].ColumnName),
                                                     DataViewRowState.CurrentRows);
@@ -2208,7 +2206,7 @@ namespace Autodesk.Electrical.Database
                                            DataTable favTable = null, string subAssmbQuery = null)
         {
             mCurEditCatName = catName;
-            bool aCheck = bgWorker != null && workEvArgs != null;
+            bool reportsProgress = bgWorker != null && workEvArgs != null;
 
             if (favTable == null && searchView == null)
             {
@@ -2256,7 +2254,7 @@ namespace Autodesk.Electrical.Database
                 }
                 catch (Exception){ }
 
-                if (aCheck)
+                if (reportsProgress)
                 {
                     if (bgWorker.CancellationPending)
                     {
@@ -2270,7 +2268,7 @@ namespace Autodesk.Electrical.Database
                 int prgsEndVal = catName == WIRE ? 20 : catName == PANEL ? 50 : 89;
 
                 appendPinlistAttributes();
-                if (!(aCheck ? fillPinlistRecords(bgWorker, workEvArgs, 10, prgsEndVal) : fillPinlistRecordsQuick()))
+                if (!(reportsProgress ? fillPinlistRecords(bgWorker, workEvArgs, 10, prgsEndVal) : fillPinlistRecordsQuick()))
                 {
                     return null;
                 }
@@ -2297,7 +2295,7 @@ namespace Autodesk.Electrical.Database
             mCurEditTable = mCurEditView.ToTable();
             mCurEditTable.AcceptChanges();
 
-            if (aCheck)
+            if (reportsProgress)
             {
                 if (bgWorker.CancellationPending)
                 {
@@ -2354,26 +2352,26 @@ namespace Autodesk.Electrical.Database
 
             try
             {
-                DataTable mCurModifiedTable = this.mCurEditTable.GetChanges();
+                DataTable modifiedTable = this.mCurEditTable.GetChanges();
 
-                if (mCurModifiedTable != null)
+                if (modifiedTable != null)
                 {
                     Collection<string> colNames = getColumnNamesFromTable(mCurEditTable, mNumCompAttribs);
                     if (colNames != null)
                     {
-                        this.mDbStore.Update(mCurModifiedTable, colNames, mCurEditCatName);
+                        this.mDbStore.Update(modifiedTable, colNames, mCurEditCatName);
                     }
                 }
 
-                if (mCurModifiedTable != null)
+                if (modifiedTable != null)
                 {
-                    mCurModifiedTable = this.mCurEditTable.GetChanges();
-                    commitPinListChanges(mCurModifiedTable);
+                    modifiedTable = this.mCurEditTable.GetChanges();
+                    commitPinListChanges(modifiedTable);
 
                     if (PANEL == mCurEditCatName)
-                        commitTermPropsChanges(mCurModifiedTable);
+                        commitTermPropsChanges(modifiedTable);
                     else if (WIRE == mCurEditCatName)
-                        commitCablePropsChanges(mCurModifiedTable);
+                        commitCablePropsChanges(modifiedTable);
 
                     createIndexOnComponentCategory(this.mCurEditCatName, true);
                     indexPinlistCategories(true);
