@@ -67,7 +67,7 @@ namespace Autodesk.Electrical.Data
 				else
 					data = CreateProjectData(path, enableCache);
 
-				return (IProjectDataAPI)data;
+				return data;
 			}
 			else
 				ErrorDataLog.Add("Failed to create database: invalid path specified.",ErrorType.StorageCreation);
