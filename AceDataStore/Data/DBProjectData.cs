@@ -2475,8 +2475,7 @@ namespace Autodesk.Electrical.Data
                     {
                         if (table.Rows.Count > 0)
                         {
-                            int dwgIndex = (int)table.Rows[0]["DWGIDX"];
-                            return dwgIndex;
+                            return (int)table.Rows[0]["DWGIDX"];
                         }
                     }
                 }

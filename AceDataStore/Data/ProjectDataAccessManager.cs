@@ -88,9 +88,8 @@ namespace Autodesk.Electrical.Data
 		{
 			if (!string.IsNullOrEmpty(mdbPath))
 			{
-				var path = mdbPath;
 				AccessDBProjectData data = null;
-				if (!System.IO.File.Exists(path))
+				if (!System.IO.File.Exists(mdbPath))
 				{
 					// Look at EmbeddedResource for defaulted PROJECT.MDB
 					using (var inStream = System.Reflection.Assembly.GetExecutingAssembly()
@@ -104,7 +103,7 @@ namespace Autodesk.Electrical.Data
 							{
 								var buffer = new byte[inStream.Length];
 								inStream.Read(buffer, 0, buffer.Length);
-								System.IO.File.WriteAllBytes(path, buffer);
+								System.IO.File.WriteAllBytes(mdbPath, buffer);
 							}
 							catch (Exception ex)
 							{
@@ -115,12 +114,12 @@ namespace Autodesk.Electrical.Data
 					}
 
 					// this DOES NOT add schema structures.
-					data = CreateProjectData(path);
+					data = CreateProjectData(mdbPath);
 					// so fill in the DB Structure
 					data?.FillDBStructure();
 				}
 				else
-					data = CreateProjectData(path);
+					data = CreateProjectData(mdbPath);
 
 				return data;
 			}
@@ -137,8 +136,7 @@ namespace Autodesk.Electrical.Data
 
 		public string GetDatasource(string projectKey)
 		{
-			var path = GenerateMDBFilePath(projectKey);
-			return path;
+			return GenerateMDBFilePath(projectKey);
 		}
 
 		public bool DataExists(string projectKey)
