@@ -1309,7 +1309,7 @@ namespace Autodesk.Electrical.Data
                 {
                     UpdateDatabase(true);
                 }
-                else if (false == table.Rows.OfType<DataRow>().Select(dr => dr["VERSION"].ToString()).ToList().Contains("14.1.0.2"))
+                else if (false == table.Rows.OfType<DataRow>().Select(dr => dr["VERSION"].ToString()).ToList().Contains(DBProjectDataConstants.DataSchemaVersion))
                 {
                     UpdateDatabase(true);
                 }
