@@ -4113,21 +4113,21 @@ namespace Autodesk.Electrical.Data
         /// <summary>
         /// Stores the set of drawing properties to Database
         /// </summary>
-        /// <param name="dwgId">drawing Id</param>
+        /// <param name="dwgIndex">drawing index</param>
         /// <param name="drawingPropertiesTable">Table containing drawing property information</param>
         /// <returns>true on success, false otherwise</returns>
-        private bool setDrawingPropertiesToWdM(int dwgId, PropertiesTable drawingPropertiesTable)
+        private bool setDrawingPropertiesToWdM(int dwgIndex, PropertiesTable drawingPropertiesTable)
         {
             IDictionary<string, int> keyIndexPairs = drawingPropertiesTable.GetKeyIndexPairs();
 
             // Delete all the existing properties from WD_M
-            if (false == deleteWdM(dwgId))
+            if (false == deleteWdM(dwgIndex))
             {
                 return false;
             }
 
             Dictionary<string, string> valDict = new Dictionary<string, string>();
-            valDict["DWGIX"] = dwgId.ToString();
+            valDict["DWGIX"] = dwgIndex.ToString();
             foreach (var item in DBProjectDataConstants.WdMDataParameters)
             {
                 valDict[item.Item1] = null;
@@ -4174,10 +4174,10 @@ namespace Autodesk.Electrical.Data
         /// <summary>
         /// Stores the set of drawing properties to Database
         /// </summary>
-        /// <param name="dwgId">drawing Id</param>
+        /// <param name="dwgIndex">drawing index</param>
         /// <param name="drawingPropertiesTable">Table containing drawing property information</param>
         /// <returns>true on success, false otherwise</returns>
-        private bool setDrawingPropertiesToFileTime(int dwgId, PropertiesTable drawingPropertiesTable)
+        private bool setDrawingPropertiesToFileTime(int dwgIndex, PropertiesTable drawingPropertiesTable)
         {
             IDictionary<string, int> keyIndexPairs = drawingPropertiesTable.GetKeyIndexPairs();
             OrderedDictionary valDict = new OrderedDictionary();
@@ -4209,7 +4209,7 @@ namespace Autodesk.Electrical.Data
                 return true;
             }
 
-            string dominateCriteria = QueryBuilder.FormatSearchStringCriteria(dwgId.ToString());
+            string dominateCriteria = QueryBuilder.FormatSearchStringCriteria(dwgIndex.ToString());
 
             Collection<Tuple<string, string, CompareOperator>> whereValues = new Collection<Tuple<string, string, CompareOperator>>();
             whereValues.Add(Tuple.Create<string, string, CompareOperator>("DWGIX", dominateCriteria, CompareOperator.Equal));
