@@ -1144,10 +1144,10 @@ namespace Autodesk.Electrical.Data
                 return false;
             }
 
-            string dominateCriteria = QueryBuilder.FormatSearchStringCriteria(dwgIndex.ToString());
+            string dwgIndexCriteria = QueryBuilder.FormatSearchStringCriteria(dwgIndex.ToString());
 
             Collection<Tuple<string, string, CompareOperator>> whereValues = new Collection<Tuple<string, string, CompareOperator>>();
-            whereValues.Add(Tuple.Create<string, string, CompareOperator>("DWGIX", dominateCriteria, CompareOperator.Equal));
+            whereValues.Add(Tuple.Create<string, string, CompareOperator>("DWGIX", dwgIndexCriteria, CompareOperator.Equal));
             string whereStr = QueryBuilder.BuildQueryWhereExpression(null, whereValues, WhereUnionOp.And);
 
             if (string.IsNullOrWhiteSpace(whereStr))
@@ -1237,10 +1237,10 @@ namespace Autodesk.Electrical.Data
                 return false;
             }
 
-            string dominateCriteria = QueryBuilder.FormatSearchStringCriteria(dwgIndex.ToString());
+            string dwgIndexCriteria = QueryBuilder.FormatSearchStringCriteria(dwgIndex.ToString());
 
             Collection<Tuple<string, string, CompareOperator>> whereValues = new Collection<Tuple<string, string, CompareOperator>>();
-            whereValues.Add(Tuple.Create<string, string, CompareOperator>("DWGIX", dominateCriteria, CompareOperator.Equal));
+            whereValues.Add(Tuple.Create<string, string, CompareOperator>("DWGIX", dwgIndexCriteria, CompareOperator.Equal));
             string whereStr = QueryBuilder.BuildQueryWhereExpression(null, whereValues, WhereUnionOp.And);
 
             if (string.IsNullOrWhiteSpace(whereStr))
@@ -4209,10 +4209,10 @@ namespace Autodesk.Electrical.Data
                 return true;
             }
 
-            string dominateCriteria = QueryBuilder.FormatSearchStringCriteria(dwgIndex.ToString());
+            string dwgIndexCriteria = QueryBuilder.FormatSearchStringCriteria(dwgIndex.ToString());
 
             Collection<Tuple<string, string, CompareOperator>> whereValues = new Collection<Tuple<string, string, CompareOperator>>();
-            whereValues.Add(Tuple.Create<string, string, CompareOperator>("DWGIX", dominateCriteria, CompareOperator.Equal));
+            whereValues.Add(Tuple.Create<string, string, CompareOperator>("DWGIX", dwgIndexCriteria, CompareOperator.Equal));
             string whereStr = QueryBuilder.BuildQueryWhereExpression(null, whereValues, WhereUnionOp.And);
 
             if (string.IsNullOrWhiteSpace(whereStr))
