@@ -164,9 +164,9 @@ namespace Autodesk.Electrical.Data
 				//  | (vertical bar or pipe)
 				//  ? (question mark)
 				//  * (asterisk)
-				var grabFnRp = System.IO.Path.GetFileNameWithoutExtension(projectFilePath.Replace('/', '\\').ToUpperInvariant().Trim());
-				if(!string.IsNullOrEmpty(grabFnRp))
-					mdbFilePath = System.IO.Path.Combine(MDBFolder, grabFnRp + ".mdb");
+				var projectName = System.IO.Path.GetFileNameWithoutExtension(projectFilePath.Replace('/', '\\').ToUpperInvariant().Trim());
+				if(!string.IsNullOrEmpty(projectName))
+					mdbFilePath = System.IO.Path.Combine(MDBFolder, projectName + ".mdb");
 			}
 			return mdbFilePath;
 		}
