@@ -155,9 +155,9 @@ namespace Autodesk.Electrical.Data
             {
                 if (terminalMap.ContainsKey(linkTerm))
                 {
-                    Terminal termLevel = terminalMap[linkTerm];
-                    if (null != termLevel)
-                        termLevel.Attributes = attributes;
+                    Terminal termBlk = terminalMap[linkTerm];
+                    if (null != termBlk)
+                        termBlk.Attributes = attributes;
                 }
                 else
                 {
