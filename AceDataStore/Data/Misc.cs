@@ -169,10 +169,10 @@ namespace Autodesk.Electrical.Data
                             prefix = prefix.Substring(0, 2);
                         if (resultCatalogCategoryValueStr == null && !catTableNames.Contains(prefix))
                         {
-                            var partialCatalogCategoryValue2 = getPossibleCatalogCategoryValues("H" + blockName);
-                            if (partialCatalogCategoryValue2 != null)
+                            var possibleCatalogCategoryValues2 = getPossibleCatalogCategoryValues("H" + blockName);
+                            if (possibleCatalogCategoryValues2 != null)
                             {
-                                var exactCatalogCategoryValue2 = partialCatalogCategoryValue2.Item2;
+                                var exactCatalogCategoryValue2 = possibleCatalogCategoryValues2.Item2;
                                 if (!string.IsNullOrEmpty(exactCatalogCategoryValue2) &&
                                     catTableNames.Contains(exactCatalogCategoryValue2, StringComparer.OrdinalIgnoreCase))
                                 {
