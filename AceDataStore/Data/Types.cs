@@ -178,20 +178,20 @@ namespace Autodesk.Electrical.Data
         /// <returns>the numeric value of the entity handle</returns>
         public static long ToHexEntityHandle(string sHandle)
         {
-            long hexheldle = 0;
+            long hexHandle = 0;
             if (!string.IsNullOrEmpty(sHandle))
             {
                 string numericHandleString = (sHandle.IndexOf(kHandlePrefix, StringComparison.Ordinal) == 0) ? sHandle.Substring(kHandlePrefix.Length) : sHandle;
                 if (!string.IsNullOrEmpty(numericHandleString))
                 {
-                    if (!long.TryParse(numericHandleString, System.Globalization.NumberStyles.HexNumber, null, out hexheldle))
+                    if (!long.TryParse(numericHandleString, System.Globalization.NumberStyles.HexNumber, null, out hexHandle))
                     {
-                        hexheldle = 0;
+                        hexHandle = 0;
                     }
                 }
             }
 
-            return hexheldle;
+            return hexHandle;
         }
         #region Properties
 
