@@ -50,19 +50,19 @@ namespace Autodesk.Mechatronics.CommonCtrls
                     {
                         var compAccessor = new ComponentAccessor<Cable>();
                         compAccessor.Open(ElementId);
-                        bool hasDQuantity = null != compAccessor.NeutralComponent;
+                        bool isCable = null != compAccessor.NeutralComponent;
 
                         if (ElementId.IsLinked)
                         {
-                            return hasDQuantity ? Util.LinkedCable : Util.LinkedComp;
+                            return isCable ? Util.LinkedCable : Util.LinkedComp;
                         }
                         if (ElementId.IsLocal)
                         {
-                            return (ObjectComparedTo == null) ? (hasDQuantity ? Util.LocalCable : Util.LocalComp) : (hasDQuantity ? Util.LocalModifiedCable : Util.LocalModifiedComp);
+                            return (ObjectComparedTo == null) ? (isCable ? Util.LocalCable : Util.LocalComp) : (isCable ? Util.LocalModifiedCable : Util.LocalModifiedComp);
                         }
                         if (ElementId.IsPeer)
                         {
-                            return (ObjectComparedTo == null) ? (hasDQuantity ? Util.PeerCable : Util.PeerComp) : (hasDQuantity ? Util.PeerModifiedCable : Util.PeerModifiedComp);
+                            return (ObjectComparedTo == null) ? (isCable ? Util.PeerCable : Util.PeerComp) : (isCable ? Util.PeerModifiedCable : Util.PeerModifiedComp);
                         }
                     }
                     catch (Exception)
@@ -83,19 +83,19 @@ namespace Autodesk.Mechatronics.CommonCtrls
                     {
                         var compAccessor = new ComponentAccessor<Cable>();
                         compAccessor.Open(ElementId);
-                        bool hasDQuantity = null != compAccessor.NeutralComponent;
+                        bool isCable = null != compAccessor.NeutralComponent;
 
                         if (ElementId.IsLinked)
                         {
-                            return hasDQuantity ? Util.LinkedCableImageSource : Util.LinkedCompImageSource;
+                            return isCable ? Util.LinkedCableImageSource : Util.LinkedCompImageSource;
                         }
                         if (ElementId.IsLocal)
                         {
-                            return (ObjectComparedTo == null) ? (hasDQuantity ? Util.LocalCableImageSource : Util.LocalCompImageSource) : (hasDQuantity ? Util.LocalModifiedCableImageSource : Util.LocalModifiedCompImageSource);
+                            return (ObjectComparedTo == null) ? (isCable ? Util.LocalCableImageSource : Util.LocalCompImageSource) : (isCable ? Util.LocalModifiedCableImageSource : Util.LocalModifiedCompImageSource);
                         }
                         if (ElementId.IsPeer)
                         {
-                            return (ObjectComparedTo == null) ? (hasDQuantity ? Util.PeerCableImageSource : Util.PeerCompImageSource) : (hasDQuantity ? Util.PeerModifiedCableImageSource : Util.PeerModifiedCompImageSource);
+                            return (ObjectComparedTo == null) ? (isCable ? Util.PeerCableImageSource : Util.PeerCompImageSource) : (isCable ? Util.PeerModifiedCableImageSource : Util.PeerModifiedCompImageSource);
                         }
                     }
                     catch (Exception)
