@@ -609,12 +609,12 @@ namespace Autodesk.Mechatronics.CommonCtrls
         {
             if ((null != localConn) && (null != peerConn))
             {
-                WireConnection baceWire = Util.IsAceRunning ? localConn : peerConn;
+                WireConnection masterWire = Util.IsAceRunning ? localConn : peerConn;
                 WireConnection slaveWire = Util.IsAceRunning ? peerConn : localConn;
                 
-                baceWire.Length.Value = slaveWire.Length.Value;
-                baceWire.WireId.Value = slaveWire.WireId.Value;
-                slaveWire.WireNo.Value = baceWire.WireNo.Value;
+                masterWire.Length.Value = slaveWire.Length.Value;
+                masterWire.WireId.Value = slaveWire.WireId.Value;
+                slaveWire.WireNo.Value = masterWire.WireNo.Value;
             }
         }
 
@@ -622,12 +622,12 @@ namespace Autodesk.Mechatronics.CommonCtrls
         {
             if ((null != localCompDetails) && (null != peerCompDetails))
             {
-                ComponentDetail baceComp = Util.IsAceRunning ? localCompDetails : peerCompDetails;
+                ComponentDetail masterComp = Util.IsAceRunning ? localCompDetails : peerCompDetails;
                 ComponentDetail slaveComp = Util.IsAceRunning ? peerCompDetails : localCompDetails;
                 
-                slaveComp.Rating1.Value = baceComp.Rating1.Value;
-                slaveComp.Rating2.Value = baceComp.Rating2.Value;
-                slaveComp.ItemNo.Value = baceComp.ItemNo.Value;
+                slaveComp.Rating1.Value = masterComp.Rating1.Value;
+                slaveComp.Rating2.Value = masterComp.Rating2.Value;
+                slaveComp.ItemNo.Value = masterComp.ItemNo.Value;
             }
         }
     }
