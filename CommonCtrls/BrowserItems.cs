@@ -229,8 +229,7 @@ namespace Autodesk.Mechatronics.CommonCtrls
             ComponentPin toPin = ComponentPin.Default;
             bool havePins = baseWire.GetPins(ref fromPin, ref toPin);
 
-            CompositeElementId fromCompId = baseWire.FromCompId;
-            if (false == fromCompId.IsNull)
+            if (false == baseWire.FromCompId.IsNull)
             {
                 var fromComponentAccessor = new ComponentAccessor<Component>();
                 fromComponentAccessor.Open(baseWire.FromCompId);

@@ -24,8 +24,7 @@ namespace Autodesk.Mechatronics.CommonCtrls
             }
             else if (value is ObservableCollectionEx<WireConnection>)
             {
-                var t = (ObservableCollectionEx<WireConnection>)value;
-                if (t.HasDifferences)
+                if (((ObservableCollectionEx<WireConnection>)value).HasDifferences)
                 {
                     return Visibility.Visible;
                 }
