@@ -149,7 +149,7 @@ namespace Autodesk.Mechatronics.CommonCtrls
             if (columnCollection == null)
                 return false;
 
-            int visibleCount = Util.GetVisibleColumnCount(value as System.Collections.Generic.IList<DataGridColumnSetting>);
+            int visibleCount = Util.GetVisibleColumnCount(columnCollection);
 
             if (visibleCount > 1)
                 return true;
