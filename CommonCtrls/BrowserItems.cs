@@ -229,8 +229,7 @@ namespace Autodesk.Mechatronics.CommonCtrls
             ComponentPin toPin = ComponentPin.Default;
             bool havePins = baseWire.GetPins(ref fromPin, ref toPin);
 
-            CompositeElementId fromCompId = baseWire.FromCompId;
-            if (false == fromCompId.IsNull)
+            if (false == baseWire.FromCompId.IsNull)
             {
                 var fromComponentAccessor = new ComponentAccessor<Component>();
                 fromComponentAccessor.Open(baseWire.FromCompId);
@@ -609,12 +608,12 @@ namespace Autodesk.Mechatronics.CommonCtrls
         {
             if ((null != localConn) && (null != peerConn))
             {
-                WireConnection baceWire = Util.IsAceRunning ? localConn : peerConn;
+                WireConnection masterWire = Util.IsAceRunning ? localConn : peerConn;
                 WireConnection slaveWire = Util.IsAceRunning ? peerConn : localConn;
                 
-                baceWire.Length.Value = slaveWire.Length.Value;
-                baceWire.WireId.Value = slaveWire.WireId.Value;
-                slaveWire.WireNo.Value = baceWire.WireNo.Value;
+                masterWire.Length.Value = slaveWire.Length.Value;
+                masterWire.WireId.Value = slaveWire.WireId.Value;
+                slaveWire.WireNo.Value = masterWire.WireNo.Value;
             }
         }
 
@@ -622,12 +621,12 @@ namespace Autodesk.Mechatronics.CommonCtrls
         {
             if ((null != localCompDetails) && (null != peerCompDetails))
             {
-                ComponentDetail baceComp = Util.IsAceRunning ? localCompDetails : peerCompDetails;
+                ComponentDetail masterComp = Util.IsAceRunning ? localCompDetails : peerCompDetails;
                 ComponentDetail slaveComp = Util.IsAceRunning ? peerCompDetails : localCompDetails;
                 
-                slaveComp.Rating1.Value = baceComp.Rating1.Value;
-                slaveComp.Rating2.Value = baceComp.Rating2.Value;
-                slaveComp.ItemNo.Value = baceComp.ItemNo.Value;
+                slaveComp.Rating1.Value = masterComp.Rating1.Value;
+                slaveComp.Rating2.Value = masterComp.Rating2.Value;
+                slaveComp.ItemNo.Value = masterComp.ItemNo.Value;
             }
         }
     }
