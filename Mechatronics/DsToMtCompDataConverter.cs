@@ -376,15 +376,15 @@ namespace Autodesk.Electrical.Mechatronics
                     if (!string.IsNullOrEmpty(name))
                         compData.SetAttributeValue(ComponentData.NAME, name);
 
-                    //Get the attribute dCropper from the component occurrence:
+                    //Get the attribute DISPNAME from the component occurrence:
                     if(compOcc.OccurrenceType == OccType.occTypeSchematic 
                         || compOcc.OccurrenceType == OccType.occTypePlaceholder)
                     {
-                        string dCropper = compOcc.Attributes[TARGET_DISPNAME_ATTRIBUTE] as string;
+                        string dispName = compOcc.Attributes[TARGET_DISPNAME_ATTRIBUTE] as string;
 
-                        if(!string.IsNullOrEmpty(dCropper))
+                        if(!string.IsNullOrEmpty(dispName))
                         {
-                            compData.SetAttributeValue(ComponentData.DISPNAME, dCropper);
+                            compData.SetAttributeValue(ComponentData.DISPNAME, dispName);
                             compData.SetAttributeValue(ComponentData.ISDISPLACEID, true);
                         }
                     }
