@@ -168,24 +168,24 @@ namespace Autodesk.Electrical.Mechatronics {
         /// <param name="cO">component occurrence to test</param>
         /// <returns>true if it does, else false</returns>
         private bool isPairedConnector(ComponentOcc cO) {
-            bool value1 = false;
-            bool value2 = false;
+            bool hasPlugPin = false;
+            bool hasJackPin = false;
             if(cO.Pins != null) {
                 foreach(ComponentPinOcc pin in cO.Pins) {
                     if(checkRelevantPin(cO.OccurrenceGenericType, pin, PLUGIDENTIFIER)) {
-                        value1 = true;
+                        hasPlugPin = true;
                         break;
                     }
                 }
                 foreach(ComponentPinOcc pin in cO.Pins) {
                     if(checkRelevantPin(cO.OccurrenceGenericType, pin, JACKIDENTIFIER)) {
-                        value2 = true;
+                        hasJackPin = true;
                         break;
                     }
                 }
 
-                if(value1)
-                    return value2;
+                if(hasPlugPin)
+                    return hasJackPin;
             }
             return false;
         }
