@@ -280,11 +280,11 @@ namespace Autodesk.Electrical.Mechatronics
 
         private void SyncLog_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
-            string path1 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Autodesk");
-            string path2 = Path.Combine(path1, _data.MtProjectName + ".log");
-            if (File.Exists(path2))
+            string logFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Autodesk");
+            string logFile = Path.Combine(logFolder, _data.MtProjectName + ".log");
+            if (File.Exists(logFile))
             {
-                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(path2) { UseShellExecute = true });
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(logFile) { UseShellExecute = true });
             }
             else
             {
