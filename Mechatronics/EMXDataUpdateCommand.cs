@@ -585,7 +585,7 @@ namespace Autodesk.Electrical.Mechatronics
         private Stopwatch _stopWatch;
         private PerfMessageType _messageType;
 
-        public PerfDebugMessager(PerfMessageType typeString)
+        public PerfDebugMessager(PerfMessageType messageType)
         {
             if (!EMXDataCmdManager.IsPerfLogOutput())
             {
@@ -597,7 +597,7 @@ namespace Autodesk.Electrical.Mechatronics
             {
                 _stopWatch = new Stopwatch();
             }
-            _messageType = typeString;
+            _messageType = messageType;
             _stopWatch.Start();
         }
 
