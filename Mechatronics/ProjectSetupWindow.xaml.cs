@@ -52,14 +52,14 @@ namespace Autodesk.Electrical.Mechatronics
                 {
                     if (!string.IsNullOrEmpty(fileName))
                     {
-                        string aceProjectName = Path.GetFileNameWithoutExtension(fileName);
-                        string aceProjectFolder = Path.GetDirectoryName(fileName);
-                        string aceProjectFullName = Path.GetFileName(fileName);
-                        string aceProjectExtension = Path.GetExtension(fileName);
-                        if (!string.IsNullOrEmpty(aceProjectName) &&
-                            !string.IsNullOrEmpty(aceProjectFolder))
+                        string mtProjectName = Path.GetFileNameWithoutExtension(fileName);
+                        string mtProjectFolder = Path.GetDirectoryName(fileName);
+                        string mtLinkFileName = Path.GetFileName(fileName);
+                        string mtProjectExtension = Path.GetExtension(fileName);
+                        if (!string.IsNullOrEmpty(mtProjectName) &&
+                            !string.IsNullOrEmpty(mtProjectFolder))
                         {
-                            ClientApp.ErrorCode errCode = ClientApp.LinkMtProject(aceProjectName, aceProjectFolder, _aceProject);
+                            ClientApp.ErrorCode errCode = ClientApp.LinkMtProject(mtProjectName, mtProjectFolder, _aceProject);
 
                             if (errCode == ClientApp.ErrorCode.Success)
                             {
@@ -79,14 +79,14 @@ namespace Autodesk.Electrical.Mechatronics
 
                                 Dictionary<string, string> varDict = new Dictionary<string, string>();
                                 varDict.Add("mt_link_aceproject", aceProjName);
-                                varDict.Add("mt_link_mtproject", aceProjectFullName);
+                                varDict.Add("mt_link_mtproject", mtLinkFileName);
 
                                 TaskDialogUtils.ShowTaskDialog(this as Window, TaskDialogUtils.TaskDialogType.MechatronicsLinkFailed, varDict);
                             }
                             else if (errCode == ClientApp.ErrorCode.FailToLinkMechatronicsProject_FileAlreadyLinked)
                             {
                                 Dictionary<string, string> varDict = new Dictionary<string, string>();
-                                varDict.Add("mt_linked_filename", aceProjectFullName);
+                                varDict.Add("mt_linked_filename", mtLinkFileName);
 
                                 TaskDialogUtils.ShowTaskDialog(this as Window, TaskDialogUtils.TaskDialogType.MechatronicsLinkFailed_FileAlreadyLinked, varDict);
                             }

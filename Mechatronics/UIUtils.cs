@@ -47,12 +47,12 @@ namespace Autodesk.Electrical.Mechatronics
 
             if (System.Windows.Forms.DialogResult.OK == result && !string.IsNullOrEmpty(openFileDlg.Filename))
             {
-                string aceProjectName = Path.GetFileNameWithoutExtension(openFileDlg.Filename);
-                string aceProjectFolder = Path.GetDirectoryName(openFileDlg.Filename);
-                string aceProjectExtension = Path.GetExtension(openFileDlg.Filename);
-                if (!string.IsNullOrEmpty(aceProjectName) && 
-                    !string.IsNullOrEmpty(aceProjectFolder) && 
-                    string.Compare(aceProjectExtension, ClientApp.GetMtProjectFileExtension(true), true) == 0)
+                string mtProjectName = Path.GetFileNameWithoutExtension(openFileDlg.Filename);
+                string mtProjectFolder = Path.GetDirectoryName(openFileDlg.Filename);
+                string mtProjectExtension = Path.GetExtension(openFileDlg.Filename);
+                if (!string.IsNullOrEmpty(mtProjectName) && 
+                    !string.IsNullOrEmpty(mtProjectFolder) && 
+                    string.Compare(mtProjectExtension, ClientApp.GetMtProjectFileExtension(true), true) == 0)
                 {
                     mtLinkFile = openFileDlg.Filename;
                     return true;
