@@ -245,7 +245,7 @@ namespace Autodesk.Electrical.Mechatronics
             {
                 TerminalPanelOcc panelToLevel0 = null;
 
-                //Resolve 622281: Based on ticket 109344, for block terminal strip,
+                //For block terminal strip,
                 //  we want to write out only selected occs
                 foreach (TerminalPanelOcc tpo in panelTerms)
                 {

@@ -399,7 +399,6 @@ namespace Autodesk.Electrical.Mechatronics
                 }
                 else  
                 {    
-                    // For the use case UC_1.1.1-18
                     m_endCmdCallback(EMXCommandReturnStatus.Cancel);
                 }
             }
