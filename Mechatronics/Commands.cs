@@ -84,7 +84,7 @@ namespace Autodesk.Electrical.Mechatronics
                                 int mechVal = -1;
                                 if (null != Autodesk.Mechatronics.Core.ApplicationMgr.Instance.ActiveApplication)
                                     activeVal = Autodesk.Mechatronics.Core.ApplicationMgr.Instance.ActiveApplication.GetSyncSetting();
-                                mechVal = ((Autodesk.Mechatronics.Core.Application)mtPrj).GetSyncSetting();
+                                mechVal = mtPrj.GetSyncSetting();
 
                                 if (activeVal != -1 && mechVal != activeVal)
                                     relinkingWnd.IsSyncSettingInSync = false;

@@ -367,7 +367,7 @@ namespace Autodesk.Electrical.Mechatronics
             const string TARGET_DISPNAME_ATTRIBUTE = "DISPNAME";
             if (compOcc != null && compData != null)
             {
-                ComponentTag compTag = compOcc.Tag as ComponentTag;
+                ComponentTag compTag = compOcc.Tag;
 
                 if (compTag != null)
                 {

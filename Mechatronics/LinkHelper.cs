@@ -76,7 +76,7 @@ namespace Autodesk.Electrical.Mechatronics
             }
             OrderedDictionary revMtData = null;
             var converter = DsToMtDataConverterFactory.CreateCvt<ComponentOcc>(cOccs, null, "");
-            if (converter == null || !converter.Convert(cOccs[0].Tag as ComponentTag, cOccs, ref revMtData))
+            if (converter == null || !converter.Convert(cOccs[0].Tag, cOccs, ref revMtData))
             {
                 return false;
             }
@@ -138,7 +138,7 @@ namespace Autodesk.Electrical.Mechatronics
             }
             OrderedDictionary revMtData = null;
             var converter = DsToMtDataConverterFactory.CreateCvt<TerminalOcc>(cOccs, null, "");
-            if (converter == null || !converter.Convert<TerminalOcc, TerminalData>(cOccs[0].Tag as ComponentTag, cOccs, ref revMtData))
+            if (converter == null || !converter.Convert<TerminalOcc, TerminalData>(cOccs[0].Tag, cOccs, ref revMtData))
             {
                 return false;
             }

@@ -81,14 +81,14 @@ namespace Autodesk.Electrical.Mechatronics
                                 varDict.Add("mt_link_aceproject", aceProjName);
                                 varDict.Add("mt_link_mtproject", mtLinkFileName);
 
-                                TaskDialogUtils.ShowTaskDialog(this as Window, TaskDialogUtils.TaskDialogType.MechatronicsLinkFailed, varDict);
+                                TaskDialogUtils.ShowTaskDialog(this, TaskDialogUtils.TaskDialogType.MechatronicsLinkFailed, varDict);
                             }
                             else if (errCode == ClientApp.ErrorCode.FailToLinkMechatronicsProject_FileAlreadyLinked)
                             {
                                 Dictionary<string, string> varDict = new Dictionary<string, string>();
                                 varDict.Add("mt_linked_filename", mtLinkFileName);
 
-                                TaskDialogUtils.ShowTaskDialog(this as Window, TaskDialogUtils.TaskDialogType.MechatronicsLinkFailed_FileAlreadyLinked, varDict);
+                                TaskDialogUtils.ShowTaskDialog(this, TaskDialogUtils.TaskDialogType.MechatronicsLinkFailed_FileAlreadyLinked, varDict);
                             }
                         }
                     }
