@@ -277,9 +277,7 @@ namespace Autodesk.Electrical.Mechatronics
             var taskLocale = AceMgdUtils.General.GetCurrentLanguage();
 
             m_backgroundTask = Task.Run(() => RunBackgroundWork(applicationPath, bShowConsoleWindow, taskLocale), m_cancelTokenSource.Token);
-            var result = await m_backgroundTask;
-
-            return result;
+            return await m_backgroundTask;
         }
 
         private string RunBackgroundWork(string applicationPath, bool bShowConsoleWindow, string language)
