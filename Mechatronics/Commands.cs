@@ -27,9 +27,9 @@ namespace Autodesk.Electrical.Mechatronics
             //send a global command for update
             sendCommandCIP("AEINVLINKSETUP");
 
-            bool noRetVal=false;
-            ClientApp.OnBackgroundVetoCheck(ref noRetVal);
-            if (noRetVal)
+            bool cancel=false;
+            ClientApp.OnBackgroundVetoCheck(ref cancel);
+            if (cancel)
                 return;
 
             var projMgr = ClientGlobalData.GetInstance().ClientProjectMgr;
