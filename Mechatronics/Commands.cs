@@ -27,9 +27,9 @@ namespace Autodesk.Electrical.Mechatronics
             //send a global command for update
             sendCommandCIP("AEINVLINKSETUP");
 
-            bool noRetVal=false;
-            ClientApp.OnBackgroundVetoCheck(ref noRetVal);
-            if (noRetVal)
+            bool cancel=false;
+            ClientApp.OnBackgroundVetoCheck(ref cancel);
+            if (cancel)
                 return;
 
             var projMgr = ClientGlobalData.GetInstance().ClientProjectMgr;
@@ -84,7 +84,7 @@ namespace Autodesk.Electrical.Mechatronics
                                 int mechVal = -1;
                                 if (null != Autodesk.Mechatronics.Core.ApplicationMgr.Instance.ActiveApplication)
                                     activeVal = Autodesk.Mechatronics.Core.ApplicationMgr.Instance.ActiveApplication.GetSyncSetting();
-                                mechVal = ((Autodesk.Mechatronics.Core.Application)mtPrj).GetSyncSetting();
+                                mechVal = mtPrj.GetSyncSetting();
 
                                 if (activeVal != -1 && mechVal != activeVal)
                                     relinkingWnd.IsSyncSettingInSync = false;

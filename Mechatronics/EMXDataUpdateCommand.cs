@@ -277,9 +277,7 @@ namespace Autodesk.Electrical.Mechatronics
             var taskLocale = AceMgdUtils.General.GetCurrentLanguage();
 
             m_backgroundTask = Task.Run(() => RunBackgroundWork(applicationPath, bShowConsoleWindow, taskLocale), m_cancelTokenSource.Token);
-            var result = await m_backgroundTask;
-
-            return result;
+            return await m_backgroundTask;
         }
 
         private string RunBackgroundWork(string applicationPath, bool bShowConsoleWindow, string language)
@@ -399,7 +397,6 @@ namespace Autodesk.Electrical.Mechatronics
                 }
                 else  
                 {    
-                    // For the use case UC_1.1.1-18
                     m_endCmdCallback(EMXCommandReturnStatus.Cancel);
                 }
             }
@@ -585,7 +582,7 @@ namespace Autodesk.Electrical.Mechatronics
         private Stopwatch _stopWatch;
         private PerfMessageType _messageType;
 
-        public PerfDebugMessager(PerfMessageType typeString)
+        public PerfDebugMessager(PerfMessageType messageType)
         {
             if (!EMXDataCmdManager.IsPerfLogOutput())
             {
@@ -597,7 +594,7 @@ namespace Autodesk.Electrical.Mechatronics
             {
                 _stopWatch = new Stopwatch();
             }
-            _messageType = typeString;
+            _messageType = messageType;
             _stopWatch.Start();
         }
 
