@@ -36,7 +36,7 @@ namespace Autodesk.Electrical.AceCatalogBrowser
 				TaskDialogHost.Popup(IntPtr.Zero, message, TaskDialogHost.TaskDialogType.OK_CANCEL);
 				resbuffer.Add(new TypedValue((int)LispDataType.Nil));
 			}
-			// fix for ACE5-181: Invalid database connection remains open 
+			// an invalid database connection must not remain open
 			if (windowHost.GetCatalogControl() != null)
 				windowHost.GetCatalogControl().OnClosing();
 			return resbuffer;

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AceDataStore.Tests
 {
-    /// <summary>Issue 3, job 2: the catalog search on a cached category and by query.</summary>
+    /// <summary>The catalog search on a cached category and by query.</summary>
     public class CatalogSearchTests
     {
         static string Found(DataView view) => string.Join(" ", view.Cast<DataRowView>().Select(r => $"{r["CATALOG"]}/{r["ASSEMBLYCODE"]}").OrderBy(s => s));

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace AceDataStore.Tests
 {
-    /// <summary>Job 2: the catalog database read and edited as AceCatalogBrowser and Mechatronics use it.</summary>
+    /// <summary>The catalog database read and edited as AceCatalogBrowser and Mechatronics use it.</summary>
     public class CatalogStoreTests
     {
         static CatalogItemID Id(string mfg, string cat, string assy = null) => new CatalogItemID(mfg, cat, assy);

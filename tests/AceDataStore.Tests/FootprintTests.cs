@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AceDataStore.Tests
 {
-    /// <summary>Issue 3, job 3: the footprint database the store creator opens from the factory's settings.</summary>
+    /// <summary>The footprint database the store creator opens from the factory's settings.</summary>
     public class FootprintTests
     {
         static string Blocks(DataTable table) => string.Join(" ", table.Rows.Cast<DataRow>().Select(r => $"{r["CATALOG"]}/{r["ASSEMBLYCODE"]}={r["BLKNAM"]}").OrderBy(s => s));

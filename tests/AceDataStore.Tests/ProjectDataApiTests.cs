@@ -7,7 +7,7 @@ using P = Autodesk.Electrical.Data.ProjectPrimitives;
 namespace AceDataStore.Tests
 {
     /// <summary>
-    /// Issue 3, job 1: the project data API (ProjectDataManager in MS Access mode) on a project database it makes
+    /// The project data API (ProjectDataManager in MS Access mode) on a project database it makes
     /// from its embedded template and structure script. The manager upper-cases the MDB FOLDER and turns '/' into '\'
     /// (Windows paths): the tests give it a folder name beside the tests, which its rules accept.
     /// </summary>

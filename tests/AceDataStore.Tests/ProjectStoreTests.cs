@@ -5,7 +5,7 @@ using Xunit;
 
 namespace AceDataStore.Tests
 {
-    /// <summary>Job 1: the project database read as Mechatronics' DsToMtCoreDataMapper and LinkHelper read it.</summary>
+    /// <summary>The project database read as Mechatronics' DsToMtCoreDataMapper and LinkHelper read it.</summary>
     public class ProjectStoreTests
     {
         const string Sch = @"C:\PROJ\SCH01.DWG", Pnl = @"C:\PROJ\PNL01.DWG";

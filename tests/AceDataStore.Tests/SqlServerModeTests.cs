@@ -5,7 +5,7 @@ using Xunit;
 
 namespace AceDataStore.Tests
 {
-    /// <summary>Issue 3, job 5: SQL Server mode on the SqlClient stand-in (the database named by the connection string is a SQLite file).</summary>
+    /// <summary>SQL Server mode on the SqlClient stand-in (the database named by the connection string is a SQLite file).</summary>
     public class SqlServerModeTests
     {
         internal static string SqlDb(string script)

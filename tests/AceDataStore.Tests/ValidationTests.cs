@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AceDataStore.Tests
 {
-    /// <summary>Issue 3, job 4: a catalog checked against the template catalog, the differences in the validation logs.</summary>
+    /// <summary>A catalog checked against the template catalog, the differences in the validation logs.</summary>
     public class ValidationTests
     {
         [Fact]

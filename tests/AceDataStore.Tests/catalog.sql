@@ -1,4 +1,4 @@
--- Catalog database (gap list 004 Appendix B): category CR in the 19-column layout (RECNUM the AutoNumber key),
+-- Catalog database: category CR in the 19-column layout (RECNUM the AutoNumber key),
 -- category descriptions, the pin list template and the pin lists of manufacturer AB.
 CREATE TABLE CR (CATALOG TEXT(60) COLLATE NOCASE, MANUFACTURER TEXT(24) COLLATE NOCASE, DESCRIPTION TEXT(255) COLLATE NOCASE,
   QUERY2 TEXT(100) COLLATE NOCASE, QUERY3 TEXT(100) COLLATE NOCASE, MISC1 TEXT(100) COLLATE NOCASE, MISC2 TEXT(100) COLLATE NOCASE,

@@ -1,4 +1,4 @@
--- Project database (ACE project tables, gap list 004 Appendix B): drawing 1 schematic, drawing 2 panel;
+-- Project database (ACE project tables): drawing 1 schematic, drawing 2 panel;
 -- relay CR1 (coil, contact, multi-catalog row, footprint), PLC module PLC1, terminal strip TB1 whose
 -- terminal LT1 has two levels, and two wires with their wire types. Text compares without case, as in Access.
 CREATE TABLE PDS_DWGINDEX (DWGIDX INTEGER PRIMARY KEY AUTOINCREMENT, DWGNAME TEXT COLLATE NOCASE, DWGCRC TEXT COLLATE NOCASE);
