@@ -73,13 +73,13 @@ namespace Autodesk.Electrical.AceCatalogBrowser
             while (itor.MoveNext())
             {
                 tv = itor.Current;
-                if (tv.TypeCode == (int)AceCatalogBrowser.LispUtil.RTLB && (!insideLE)) //beginning of a list.
+                if (tv.TypeCode == AceCatalogBrowser.LispUtil.RTLB && (!insideLE)) //beginning of a list.
                 {
                     insideLE = true;
                     topLevelCount++;
                     i = 0;
                 }
-                else if (tv.TypeCode == (int)AceCatalogBrowser.LispUtil.RTLE && (insideLE == true))  //end of a list.
+                else if (tv.TypeCode == AceCatalogBrowser.LispUtil.RTLE && (insideLE == true))  //end of a list.
                 {
                     insideLE = false;
                 }
@@ -89,49 +89,49 @@ namespace Autodesk.Electrical.AceCatalogBrowser
                     {
                         case 0:
                             {
-                                if (tv.TypeCode == (int)AceCatalogBrowser.LispUtil.RTSTR)
+                                if (tv.TypeCode == AceCatalogBrowser.LispUtil.RTSTR)
                                 {
                                     catalogData.DBFileName = (string)tv.Value; //data.dbfilename
                                 }
                             } break;
                         case 1:
                             {
-                                if (tv.TypeCode == (int)AceCatalogBrowser.LispUtil.RTSTR)
+                                if (tv.TypeCode == AceCatalogBrowser.LispUtil.RTSTR)
                                 {
                                     catalogData.TableName = (string)tv.Value; //data.tablename 
                                 }
                             } break;
                         case 2:
                             {
-                                if (tv.TypeCode == (int)AceCatalogBrowser.LispUtil.RTSTR)
+                                if (tv.TypeCode == AceCatalogBrowser.LispUtil.RTSTR)
                                 {
                                     catalogData.CatalogNum = (string)tv.Value; //data.catalognum 
                                 }
                             } break;
                         case 3:
                             {
-                                if (tv.TypeCode == (int)AceCatalogBrowser.LispUtil.RTSTR)
+                                if (tv.TypeCode == AceCatalogBrowser.LispUtil.RTSTR)
                                 {
                                     catalogData.Mfg = (string)tv.Value; //data.mfg 
                                 }
                             } break;
                         case 4:
                             {
-                                if (tv.TypeCode == (int)AceCatalogBrowser.LispUtil.RTSTR)
+                                if (tv.TypeCode == AceCatalogBrowser.LispUtil.RTSTR)
                                 {
                                     catalogData.AssemblyCode = (string)tv.Value; //data.assemblycode 
                                 }
                             } break;
                         case 5:
                             {
-                                if (tv.TypeCode == (int)AceCatalogBrowser.LispUtil.RTSTR)
+                                if (tv.TypeCode == AceCatalogBrowser.LispUtil.RTSTR)
                                 {
                                     catalogData.Type = (string)tv.Value; //data.type
                                 }
                             } break;
                         case 6:
                             {
-                                if (tv.TypeCode == (int)AceCatalogBrowser.LispUtil.RTSTR)
+                                if (tv.TypeCode == AceCatalogBrowser.LispUtil.RTSTR)
                                 {
                                     catalogData.FamilyName = (string)tv.Value; //data.family 
                                     if (catalogData.FamilyName.Equals(PLCIO_FAMILY, StringComparison.OrdinalIgnoreCase))
@@ -146,18 +146,18 @@ namespace Autodesk.Electrical.AceCatalogBrowser
                             } break;
                         case 7:
                             {
-                                if (tv.TypeCode == (int)AceCatalogBrowser.LispUtil.RTSTR)
+                                if (tv.TypeCode == AceCatalogBrowser.LispUtil.RTSTR)
                                 {
                                     catalogData.SubfamilyName = (string)tv.Value; //data.subfamilyname 
                                 }
                             } break;
                         case 8:
                             {
-                                if (tv.TypeCode == (int)AceCatalogBrowser.LispUtil.RTSTR)
+                                if (tv.TypeCode == AceCatalogBrowser.LispUtil.RTSTR)
                                 {
                                     catalogData.IsCable = (int.Parse((string)tv.Value) > 0);
                                 }
-                                else if ((tv.TypeCode == (int)AceCatalogBrowser.LispUtil.RTSHORT) || (tv.TypeCode == (int)AceCatalogBrowser.LispUtil.RTLONG))
+                                else if ((tv.TypeCode == AceCatalogBrowser.LispUtil.RTSHORT) || (tv.TypeCode == AceCatalogBrowser.LispUtil.RTLONG))
                                 {
                                     int isc = int.Parse(tv.Value.ToString());
                                     catalogData.IsCable = ((isc > 0) ? true : false);
@@ -180,7 +180,7 @@ namespace Autodesk.Electrical.AceCatalogBrowser
                         {
                             case 0:
                                 {
-                                    if (tv.TypeCode == (int)AceCatalogBrowser.LispUtil.RTSTR)
+                                    if (tv.TypeCode == AceCatalogBrowser.LispUtil.RTSTR)
                                     {
                                         catalogData.ListBoxDefSuffix = (string)tv.Value; //data.listboxdefsuffix 
                                     }
@@ -191,16 +191,16 @@ namespace Autodesk.Electrical.AceCatalogBrowser
                                 break;
                             case 1:
                                 {
-                                    if (tv.TypeCode == (int)AceCatalogBrowser.LispUtil.RTSHORT || tv.TypeCode == (int)AceCatalogBrowser.LispUtil.RTLONG)
+                                    if (tv.TypeCode == AceCatalogBrowser.LispUtil.RTSHORT || tv.TypeCode == AceCatalogBrowser.LispUtil.RTLONG)
                                     {
                                         int is_blank_or_def = int.Parse(tv.Value.ToString());
                                         catalogData.IsFilterByBLKNAM = ((is_blank_or_def == 0) ? true : false); //flag to use blank
                                     }
-                                    else if (tv.TypeCode == (int)AceCatalogBrowser.LispUtil.RTSTR)
+                                    else if (tv.TypeCode == AceCatalogBrowser.LispUtil.RTSTR)
                                     {
                                         catalogData.IsFilterByBLKNAM = (int.Parse((string)tv.Value) == 0 ? true : false); //flag to use blank
                                     }
-                                    else if (tv.TypeCode == (int)AceCatalogBrowser.LispUtil.RTNIL)
+                                    else if (tv.TypeCode == AceCatalogBrowser.LispUtil.RTNIL)
                                     {
                                         catalogData.IsFilterByBLKNAM = true;
                                     }
@@ -232,14 +232,14 @@ namespace Autodesk.Electrical.AceCatalogBrowser
             }
 
             rb = new ResultBuffer();
-            rb.Add(new TypedValue((int)AceCatalogBrowser.LispUtil.RTSTR, catalogData.DBFileName));
-            rb.Add(new TypedValue((int)AceCatalogBrowser.LispUtil.RTSTR, catInfo.CatalogNum));
-            rb.Add(new TypedValue((int)AceCatalogBrowser.LispUtil.RTSTR, catInfo.Mfg));
-            rb.Add(new TypedValue((int)AceCatalogBrowser.LispUtil.RTSTR, catInfo.AssemblyCode));
-            rb.Add(new TypedValue((int)AceCatalogBrowser.LispUtil.RTSTR, catInfo.Weblink));
-            rb.Add(new TypedValue((int)AceCatalogBrowser.LispUtil.RTSTR, catInfo.TextVal));
-            rb.Add(new TypedValue((int)AceCatalogBrowser.LispUtil.RTSTR, family));
-            rb.Add(new TypedValue((int)AceCatalogBrowser.LispUtil.RTSTR, oneStr)); //the SUCCESS value.
+            rb.Add(new TypedValue(AceCatalogBrowser.LispUtil.RTSTR, catalogData.DBFileName));
+            rb.Add(new TypedValue(AceCatalogBrowser.LispUtil.RTSTR, catInfo.CatalogNum));
+            rb.Add(new TypedValue(AceCatalogBrowser.LispUtil.RTSTR, catInfo.Mfg));
+            rb.Add(new TypedValue(AceCatalogBrowser.LispUtil.RTSTR, catInfo.AssemblyCode));
+            rb.Add(new TypedValue(AceCatalogBrowser.LispUtil.RTSTR, catInfo.Weblink));
+            rb.Add(new TypedValue(AceCatalogBrowser.LispUtil.RTSTR, catInfo.TextVal));
+            rb.Add(new TypedValue(AceCatalogBrowser.LispUtil.RTSTR, family));
+            rb.Add(new TypedValue(AceCatalogBrowser.LispUtil.RTSTR, oneStr)); //the SUCCESS value.
 
             return rb;
         }
