@@ -214,7 +214,7 @@ namespace Autodesk.Electrical.AceCatalogBrowser
             cge.PrimaryDbFullPath = LispUtil.getCatalogFile();
             cge.SecondaryDbFullPath = secondaryDbProjSettings;
             cge.SecondaryDatabaseOptions = (CatalogGridEnv.SecDbMode)secondryDatabaseOptions;
-            cge.MiscCatPreference = (CatalogGridEnv.MiscCatMode)0;
+            cge.MiscCatPreference = CatalogGridEnv.MiscCatMode.Default;
             cge.LibraryFullPaths = AceCatalogBrowser.Util.ParseLibPaths(libpath);
             cge.IsInventorMode = false;
             cge.IsDisplay2DSymbols = true;

@@ -73,7 +73,7 @@ namespace Autodesk.Electrical.AceCatalogBrowser
                 doc.SendStringToExecute("_.AECATALOGBROWSEICONMENU\n", true, false, false);
             }
             //because command chosen from context menu
-            return "ICONMENUCALL";
+            return FileDialogHost.IconMenuCall;
         }
         /// <summary>
         /// given a lisp string returned by lisp function call for icon-file

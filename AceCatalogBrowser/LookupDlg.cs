@@ -30,7 +30,7 @@ namespace Autodesk.Electrical.AceCatalogBrowser
 				resbuffer.Add(new TypedValue((int)LispDataType.Text, "1"));
 			else
 			{
-				string message = SharedStringResource.taskDlgInvalidCatDbHeader + 'അ' +
+				string message = SharedStringResource.taskDlgInvalidCatDbHeader + TaskDialogHost.HeaderSeparator +
 					 SharedStringResource.taskDlgInvalidCatDbMessage +"\n\n" +
 					 SharedStringResource.taskDlgACEHelpMessage;
 				TaskDialogHost.Popup(IntPtr.Zero, message, TaskDialogHost.TaskDialogType.OK_CANCEL);
