@@ -263,7 +263,7 @@ namespace Autodesk.Electrical.AceCatalogBrowser
         //function called from AutoCAD Electrical for associating symbol
         [LispFunction("AEAssociateSymbol")]
 // ReSharper disable once InconsistentNaming
-        public static ResultBuffer CatLkup(ResultBuffer args)
+        public static ResultBuffer AssociateSymbol(ResultBuffer args)
         {
             ResultBuffer returnBuff = null;
             if (args == null)
