@@ -43,15 +43,15 @@ namespace System.Data.OleDb
         {
             switch (e.SqliteErrorCode)
             {
-                case 1:
+                case SQLitePCL.raw.SQLITE_ERROR:
                     if (e.Message.Contains("no such table")) return Fault.NoTable;
                     if (e.Message.Contains("no such column") || e.Message.Contains("has no column named")) return Fault.NoColumn;
                     return Fault.Statement;
-                case 5: case 6: return Fault.Busy;
-                case 8: return Fault.ReadOnly;
-                case 14: return Fault.CantOpen;
-                case 10: case 11: case 26: return Fault.Broken;
-                case 19: return Fault.Constraint;
+                case SQLitePCL.raw.SQLITE_BUSY: case SQLitePCL.raw.SQLITE_LOCKED: return Fault.Busy;
+                case SQLitePCL.raw.SQLITE_READONLY: return Fault.ReadOnly;
+                case SQLitePCL.raw.SQLITE_CANTOPEN: return Fault.CantOpen;
+                case SQLitePCL.raw.SQLITE_IOERR: case SQLitePCL.raw.SQLITE_CORRUPT: case SQLitePCL.raw.SQLITE_NOTADB: return Fault.Broken;
+                case SQLitePCL.raw.SQLITE_CONSTRAINT: return Fault.Constraint;
                 default: return Fault.Statement;
             }
         }
