@@ -83,10 +83,10 @@ namespace Autodesk.Electrical.AceCatalogBrowser
             ResultBuffer returnBuffer = null;
             CatLkupData data = new CatLkupData();
             LispUtil.processCatLookupInput(args, data);
-            string isoPath = CatalogGridViewModel.GetInstance(true).GetDatabasePath(!CatalogGridViewModel.GetInstance(true).SearchSecDb);
-            if (!string.IsNullOrEmpty(isoPath))
+            string dbPath = CatalogGridViewModel.GetInstance(true).GetDatabasePath(!CatalogGridViewModel.GetInstance(true).SearchSecDb);
+            if (!string.IsNullOrEmpty(dbPath))
             {
-                AccessDbCatalogStore catalogStore = new AccessDbCatalogStore(isoPath);
+                AccessDbCatalogStore catalogStore = new AccessDbCatalogStore(dbPath);
                 if (catalogStore.connect())
                 {
                     CatalogItemID id = new CatalogItemID(data.Mfg, data.CatalogNum, data.AssemblyCode);
