@@ -214,7 +214,7 @@ namespace Autodesk.Electrical.AceCatalogBrowser
             cge.PrimaryDbFullPath = LispUtil.getCatalogFile();
             cge.SecondaryDbFullPath = secondaryDbProjSettings;
             cge.SecondaryDatabaseOptions = (CatalogGridEnv.SecDbMode)secondryDatabaseOptions;
-            cge.MiscCatPreference = (CatalogGridEnv.MiscCatMode)0;
+            cge.MiscCatPreference = CatalogGridEnv.MiscCatMode.Default;
             cge.LibraryFullPaths = AceCatalogBrowser.Util.ParseLibPaths(libpath);
             cge.IsInventorMode = false;
             cge.IsDisplay2DSymbols = true;
@@ -263,7 +263,7 @@ namespace Autodesk.Electrical.AceCatalogBrowser
         //function called from AutoCAD Electrical for associating symbol
         [LispFunction("AEAssociateSymbol")]
 // ReSharper disable once InconsistentNaming
-        public static ResultBuffer CatLkup(ResultBuffer args)
+        public static ResultBuffer AssociateSymbol(ResultBuffer args)
         {
             ResultBuffer returnBuff = null;
             if (args == null)

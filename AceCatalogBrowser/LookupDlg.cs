@@ -30,13 +30,13 @@ namespace Autodesk.Electrical.AceCatalogBrowser
 				resbuffer.Add(new TypedValue((int)LispDataType.Text, "1"));
 			else
 			{
-				string message = SharedStringResource.taskDlgInvalidCatDbHeader + 'അ' +
+				string message = SharedStringResource.taskDlgInvalidCatDbHeader + TaskDialogHost.HeaderSeparator +
 					 SharedStringResource.taskDlgInvalidCatDbMessage +"\n\n" +
 					 SharedStringResource.taskDlgACEHelpMessage;
 				TaskDialogHost.Popup(IntPtr.Zero, message, TaskDialogHost.TaskDialogType.OK_CANCEL);
 				resbuffer.Add(new TypedValue((int)LispDataType.Nil));
 			}
-			// fix for ACE5-181: Invalid database connection remains open 
+			// an invalid database connection must not remain open
 			if (windowHost.GetCatalogControl() != null)
 				windowHost.GetCatalogControl().OnClosing();
 			return resbuffer;
@@ -83,10 +83,10 @@ namespace Autodesk.Electrical.AceCatalogBrowser
             ResultBuffer returnBuffer = null;
             CatLkupData data = new CatLkupData();
             LispUtil.processCatLookupInput(args, data);
-            string isoPath = CatalogGridViewModel.GetInstance(true).GetDatabasePath(!CatalogGridViewModel.GetInstance(true).SearchSecDb);
-            if (!string.IsNullOrEmpty(isoPath))
+            string dbPath = CatalogGridViewModel.GetInstance(true).GetDatabasePath(!CatalogGridViewModel.GetInstance(true).SearchSecDb);
+            if (!string.IsNullOrEmpty(dbPath))
             {
-                AccessDbCatalogStore catalogStore = new AccessDbCatalogStore(isoPath);
+                AccessDbCatalogStore catalogStore = new AccessDbCatalogStore(dbPath);
                 if (catalogStore.connect())
                 {
                     CatalogItemID id = new CatalogItemID(data.Mfg, data.CatalogNum, data.AssemblyCode);
