@@ -161,7 +161,10 @@ namespace Autodesk.Electrical.SharedControl
             if (!IsEditing || CurrentRow == null || string.IsNullOrEmpty(symbolName))
                 return;
             OrderedDictionary names = CatalogStringBuilder.ParseSymbolString(CurrentRow["SYMBOL2D"].ToString()) ?? new OrderedDictionary();
-            names[Path.GetFileNameWithoutExtension(symbolName)] = null;
+            CatalogGridEnv env = ViewModel.CatalogEnvironment;
+            bool outsideLibraries = env.DwgFileSearchMode == CatalogGridEnv.FileSearchMode.Anywhere && Path.IsPathRooted(symbolName) &&
+                                    !env.LibraryFullPaths.Any(lib => Path.GetRelativePath(lib, symbolName) == Path.GetFileName(symbolName));
+            names[outsideLibraries ? symbolName : Path.GetFileNameWithoutExtension(symbolName)] = null;   // a file picked elsewhere keeps its folder
             CurrentRow["SYMBOL2D"] = CatalogStringBuilder.GenerateSymbolString(names);
         }
 

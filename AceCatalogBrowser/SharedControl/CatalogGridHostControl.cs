@@ -324,7 +324,7 @@ namespace Autodesk.Electrical.SharedControl
             string file = FileDialogHost.BrowseFile("2D symbol", "Drawing (*.dwg)|*.dwg", m_hostMode == Mode.CATALOG_LOOKUP,
                                                     Window.GetWindow(this) ?? new Window());
             if (!string.IsNullOrEmpty(file) && file != FileDialogHost.IconMenuCall)
-                m_grid.Update2DSymRowData(Path.GetFileName(file));
+                m_grid.Update2DSymRowData(file);
         }
 
         private void CloseHost(bool cancelled)

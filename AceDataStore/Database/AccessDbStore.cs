@@ -436,7 +436,8 @@ namespace Autodesk.Electrical.Database
                 }
             } catch (Exception ex) {
                 try {
-                    transaction?.Rollback();
+                    if (transaction?.Connection != null)
+                        transaction.Rollback();
                     handleException(ex, Autodesk.Electrical.Data.ErrorType.StorageDataInteraction, string.Join(" ", queries));
                 } catch (Exception) {
                 }
@@ -502,7 +503,8 @@ namespace Autodesk.Electrical.Database
                 }
             } catch (Exception ex) {
                 try {
-                    transaction?.Rollback();
+                    if (transaction?.Connection != null)
+                        transaction.Rollback();
                     handleException(ex, Autodesk.Electrical.Data.ErrorType.StorageDataInteraction, query);
                 } catch (Exception) {
                 }

@@ -546,7 +546,7 @@ namespace Autodesk.Electrical.Database
                 }
                 catch (Exception ex)
                 {
-                    if (trans != null)
+                    if (trans?.Connection != null)
                     {
                         trans.Rollback();
                     }

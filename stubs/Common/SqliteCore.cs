@@ -519,6 +519,13 @@ namespace System.Data.OleDb
             inner = null;
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                Close();
+            base.Dispose(disposing);
+        }
+
         public new Transaction BeginTransaction() => BeginTransaction(IsolationLevel.Unspecified);
 
         public new Transaction BeginTransaction(IsolationLevel isolationLevel)
@@ -725,7 +732,7 @@ namespace System.Data.OleDb
         internal readonly SqliteTransaction inner;
 
         public override IsolationLevel IsolationLevel => inner.IsolationLevel;
-        protected override DbConnection DbConnection => connection;
+        protected override DbConnection DbConnection => inner.Connection == null ? null : connection;
         public override void Commit() => inner.Commit();
         public override void Rollback() => inner.Rollback();
 

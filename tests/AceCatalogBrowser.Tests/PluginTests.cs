@@ -135,6 +135,25 @@ namespace AceCatalogBrowser.Tests
         }
 
         [Fact]
+        public void EditedRowKeepsTheFolderOfASymbolPickedOutsideTheLibraries()
+        {
+            string symbol = Path.Combine(Path.GetDirectoryName(m_catalog), "MYPB.dwg");
+            File.WriteAllText(symbol, "");
+            CatalogGridViewModel.GetInstance(true).CatalogEnvironment.DwgFileSearchMode = CatalogGridEnv.FileSearchMode.Anywhere;
+            CatalogGrid grid = new CatalogGrid();
+            Assert.True(grid.OpenDatabase());
+            using ManualResetEventSlim loaded = new ManualResetEventSlim();
+            grid.SelectCategory("PB", loaded.Set);
+            Assert.True(loaded.Wait(10000));
+            grid.Search("");
+            grid.CurrentRow = grid.Edit(true, false).Cast<DataRowView>().Single(r => r["CATALOG"].ToString() == "800T-A");
+            grid.Update2DSymRowData(symbol);
+            grid.Edit(false, true);
+            RowInfo row = new RowInfo { FamilyName = "PB", Mfg = "AB", CatalogNum = "800T-A", AssemblyCode = "" };
+            Assert.Equal(symbol, Assert.Single(grid.GetSymbols(row)).ImagePath);
+        }
+
+        [Fact]
         public void CatLkupFindItemReturnsTheCatalogRow()
         {
             TypedValue[] result = Lisp("", Text("AECatLkupFindItem"), new TypedValue((int)LispDataType.ListBegin),

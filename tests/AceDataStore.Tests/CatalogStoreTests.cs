@@ -56,6 +56,12 @@ namespace AceDataStore.Tests
             Assert.True(store.createNewCatTable("NEW_CAT"));
             Assert.Contains("NEW_CAT", store.getCategoryNames());
             store.disconnect();
+
+            var log = new Autodesk.Electrical.Data.ErrorDataLog();                  // a pooled connection is closed before the rollback
+            DataStore pooled = DataStoreCreator.Instance.Create(DbStoreMode.AccessMode, TestDb.Create("catalog.sql"), log, false, false, true);
+            Assert.True(pooled.connect());
+            Assert.False(pooled.executeNonQueries(new[] { "UPDATE [CR] SET [NO_SUCH_COL] = 1;" }));
+            Assert.True(log.HasErrors);
         }
     }
 }

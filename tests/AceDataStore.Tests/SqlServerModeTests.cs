@@ -42,6 +42,7 @@ namespace AceDataStore.Tests
             Assert.Equal(208, Assert.Throws<AceDbSqlException>(() => store.getSchemaTable("NO_SUCH_CAT")).ErrorCode);   // invalid object name
             DataTable rows = null;                                                                                     // invalid column name: retried, then reported
             Assert.Equal(207, Assert.Throws<AceDbSqlException>(() => store.DbStore.execQuery("SELECT [NO_SUCH_COL] FROM [CR];", ref rows)).ErrorCode);
+            Assert.Equal(207, Assert.Throws<AceDbSqlException>(() => store.DbStore.executeNonQueries(new[] { "UPDATE [CR] SET [NO_SUCH_COL] = 1;" })).ErrorCode);
 
             var missing = new SqlDbCatalogStore("Data Source=" + Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db"));
             Assert.Throws<AceDbSqlDbInaccessibleException>(() => missing.DbStore.connect());
